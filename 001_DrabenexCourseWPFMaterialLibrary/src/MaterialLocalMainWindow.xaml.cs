@@ -1,0 +1,157 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using System.Windows.Ink;
+using System.Windows.Input;
+using System.Windows.Media.Animation;
+using System.Windows.Shapes;
+using System.Windows.Interop;
+using System.IO;
+using cwber;
+using Newtonsoft.Json;
+namespace Drabenex.Course.WPF.MaterialLibrary
+{
+    public partial class MaterialLocalMainWindow : Window
+    {
+        public MeterialTypeItem CurrentMeterialTypeItem;
+        public MaterialLocalMainWindow()
+        {
+            InitializeComponent();
+            // These settings apply to the application's main window, not to this window.
+            Application.Current.MainWindow.WindowStartupLocation = WindowStartupLocation.CenterScreen;
+            Application.Current.MainWindow.Topmost = true;
+            this.ShowInTaskbar = false;
+            this.MouseLeftButtonDown += new MouseButtonEventHandler(MainWindow_MouseLeftButtonDown);
+            this.tbQiehuan.MouseLeftButtonDown += new MouseButtonEventHandler(tbQiehuan_MouseLeftButtonDown);
+            this.Loaded += new RoutedEventHandler(MaterialLocalMainWindow_Loaded);
+        }
+
+        void MaterialLocalMainWindow_Loaded(object sender, RoutedEventArgs e)
+        {
+            // Must be registered before loading, because the handlers below reach the control only
+            // through AppUtil.
+            AppUtil.MeterialImageLocalControl = imageLocalControl;
+                InitImageTypeList();
+            
+                // The first load covers all categories with a page size of 30. A category click
+                // uses 12.
+                AppUtil.MeterialImageLocalControl.InitLocalListData("0", "30", "", "");
+            
+        }
+        /// <summary>
+        /// 初始化图片分类列表
+        /// </summary>
+        private void InitImageTypeList()
+        {
+            // ApImageLocalPath must name a file. Resource.ini sits beside it and uses a section
+            // named after that file.
+            var tmpfile = new FileInfo(AppUtil.ApImageLocalPath);
+            string tmpinifile = tmpfile.DirectoryName + "\\Resource.ini";
+            IniReader tmpIni = new IniReader(tmpinifile);
+            string resourcepath = tmpIni.IniReadValue(tmpfile.Name, "ResourcePath");
+            // ResourcePath is appended with no separator, so it must start with a backslash. For
+            // example, "D:\lib" + "\res" gives "D:\lib\res". A missing directory throws.
+            var paths = Directory.EnumerateDirectories(tmpfile.DirectoryName + resourcepath).ToList();
+            AppUtil.ApImageLocalResourceBasePath = resourcepath;
+            AppUtil.AppImageLocalDesc = tmpIni.IniReadValue(tmpfile.Name, "Des");
+            foreach (var item in paths)
+            {
+                var tmppath = new DirectoryInfo(item);
+                MeterialTypeItem tmp = new MeterialTypeItem();
+                tmp.MouseEnter += meterialTypeItem_MouseEnter;
+                tmp.MouseLeave += new MouseEventHandler(meterialTypeItem_MouseLeave);
+                tmp.MouseLeftButtonDown += meterialTypeItem_MouseLeftButtonDown;
+                var tmpInfo = new MeterialImageTypeInfo() { Name = tmppath.Name, Code = tmppath.Name, Path = tmppath.FullName };
+                tmp.MeterialImageTypeInfo = tmpInfo;
+                tmp.InitValue();
+                spJingtaiSucai.Children.Add(tmp);
+                List<string> tmpfiles = Directory.EnumerateFiles(item).ToList();
+                // Only top-level files of each category are added. The list is not cleared here.
+                AppUtil.LocalFiles.AddRange(tmpfiles);
+
+            }
+        }
+
+
+
+
+        void meterialTypeItem_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            MeterialTypeItem tmp = sender as MeterialTypeItem;
+            // Clicking the current category does nothing, so it is not reloaded.
+            if (CurrentMeterialTypeItem == tmp) { }
+            else
+            {
+                if (CurrentMeterialTypeItem != null)
+                {
+                    CurrentMeterialTypeItem.SetUnselected();
+                    CurrentMeterialTypeItem.IsSelected = false;
+                }
+                if (!tmp.IsSelected)
+                {
+                    tmp.SetSelected();
+                    tmp.IsSelected = true;
+                    CurrentMeterialTypeItem = tmp;
+
+                    AppUtil.MeterialImageLocalControl.SetEmptySearchText();
+                    AppUtil.MeterialImageLocalControl.InitLocalListData("0", "12", CurrentMeterialTypeItem.MeterialImageTypeInfo.Code, "");
+                }
+
+            }
+        }
+        /// <summary>
+        /// 设置类型为空
+        /// </summary>
+        public void SetEmptyMeterialTypeItem()
+        {
+            if (CurrentMeterialTypeItem != null)
+            {
+                CurrentMeterialTypeItem.SetUnselected();
+                CurrentMeterialTypeItem.IsSelected = false;
+                CurrentMeterialTypeItem = null;
+            }
+        }
+        void meterialTypeItem_MouseLeave(object sender, MouseEventArgs e)
+        {
+            MeterialTypeItem tmp = sender as MeterialTypeItem;
+            tmp.SetMouseLeave();
+        }
+
+        void meterialTypeItem_MouseEnter(object sender, MouseEventArgs e)
+        {
+            MeterialTypeItem tmp = sender as MeterialTypeItem;
+            tmp.SetMouseEnter();
+        }
+        /// <summary>
+        /// 切换到web资料库
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        void tbQiehuan_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            // A new web window is created on every switch. This window is hidden, not closed.
+            MaterialMainWindow tmp = new MaterialMainWindow();
+            tmp.Show();
+            this.Hide();
+        }
+
+        private void Image_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+
+            // Kill ends the process at once, so no closing handlers or shutdown code run.
+            System.Diagnostics.Process.GetCurrentProcess().Kill();
+        }
+
+        void MainWindow_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            // DragMove throws unless the left button is down, hence the check.
+            AppUtil.MeterialImageLocalControl.SettxtSearch_LostFocus();
+            if (e.LeftButton == MouseButtonState.Pressed)
+            {
+                this.DragMove();
+            }
+        }
+    }
+}

@@ -1,0 +1,40 @@
+using System;
+
+namespace Drabenex.Course.WPF.CourseLibrary
+{
+    public class IISDataItem
+    {
+        /// <summary>
+        /// Expects "VirtualName|RealName|SnapshotGuid|Guid". Fewer than four fields throws
+        /// IndexOutOfRangeException, and extra fields are ignored.
+        /// </summary>
+        public IISDataItem(string iisStr)
+        {
+            string[] arrStr = iisStr.Split('|');
+            this.VirtualName=arrStr[0];
+            this.RealName = arrStr[1];
+            this.SnapshotGuid=arrStr[2];
+            this.Guid=arrStr[3];
+        }
+
+        /// <summary>
+        /// 获取或设置 snapshot guid
+        /// </summary>
+        public string SnapshotGuid { get; set; }
+
+        /// <summary>
+        /// 获取或设置 虚拟名称
+        /// </summary>
+        public string VirtualName { get; set; }
+
+        /// <summary>
+        /// 获取或设置 真实路径
+        /// </summary>
+        public string RealName { get; set; }
+
+        /// <summary>
+        /// 获取或设置 课件guid
+        /// </summary>
+        public string Guid { get; set; }
+    }
+}
