@@ -1,4 +1,4 @@
-/*
+﻿/*
  * Uploads a local folder to an OSS bucket from a borderless progress form. It takes its settings
  * from a pipe-separated argument string or, without arguments, from text boxes. Start-up runs once
  * on a timer: it builds the client, lists remote objects under the server prefix and scans the
@@ -843,7 +843,7 @@ namespace ZAliyunTool
                     continue;
                 }
 
-                string serverFileName = ServerFilePath + "/" + fileName.Replace(FilePath, "").Replace("\\", "/");
+                string serverFileName = ServerFilePath + "/" + fileName.Replace(FilePath, "").Replace("\\", "/").TrimStart('/');
                 // Display name is the file name with its extension text removed; Replace removes
                 // every occurrence, so a.png.png becomes a.
                 string pureneesServerFileName = fileInfo.Name.Replace(fileInfo.Extension, "");
@@ -879,7 +879,7 @@ namespace ZAliyunTool
                         continue;
                     }
 
-                    string serverFileName = ServerFilePath + "/" + fileName.Replace(FilePath, "").Replace("\\", "/");
+                    string serverFileName = ServerFilePath + "/" + fileName.Replace(FilePath, "").Replace("\\", "/").TrimStart('/');
                     string pureneesServerFileName = fileInfo.Name.Replace(fileInfo.Extension, "");
 
                     // In subfolders the test is on the folder name, so every file in a folder
@@ -928,7 +928,8 @@ namespace ZAliyunTool
         private void UploadFile(OssClient client, UploadFileInfo fileInfo)
         {
             // Missing, vanished or empty files are dropped from the queue without any request and
-            // the next one is tried; the rest go to the asynchronous single-request path.
+            // the next one is tried; files over NeedPartSize KB go up in parts, the rest by the
+            // asynchronous single-request path.
             if (fileInfo.FileInfo == null || !fileInfo.FileInfo.Exists || fileInfo.FileInfo.Length == 0)
             {
                 if (ListNeedUploadFiles.Count > 0)
@@ -936,6 +937,10 @@ namespace ZAliyunTool
                     ListNeedUploadFiles.RemoveAt(0);
                 }
                 StartUploadFiles(client);
+            }
+            else if (fileInfo.FileInfo.Length > NeedPartSize * 1024)
+            {
+                UploadFileWithParts(client, fileInfo);
             }
             else
             {
@@ -1333,10 +1338,11 @@ namespace ZAliyunTool
                         fsStream.Close();
                     }
 
-                    // The worker whose part brings the ETag count to the total completes the
-                    // upload with the sorted ETags, then removes the record and the queue head;
-                    // the next file starts once the last worker of the batch has finished.
-                    if (uploadedUploadPartFile.PartETags.Count == count)
+                    // The first handler to see the ETag count at the total completes the upload
+                    // with the sorted ETags, then removes the record and the queue head; handlers
+                    // of the batch that run after it find the record gone and only count down,
+                    // and the next file starts once the last worker of the batch has finished.
+                    if (uploadedUploadPartFile.PartETags.Count == count && UploadedUploadPartFiles.Contains(uploadedUploadPartFile))
                     {
                         try
                         {
