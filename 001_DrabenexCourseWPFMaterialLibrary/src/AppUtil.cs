@@ -9,6 +9,7 @@ using System.Net;
 using System.Windows;
 using Newtonsoft.Json;
 using System.Windows.Controls;
+using ZAliyunTool;
 namespace Drabenex.Course.WPF.MaterialLibrary
 {
     /// <summary>

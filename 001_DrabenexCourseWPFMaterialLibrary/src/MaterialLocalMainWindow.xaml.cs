@@ -11,6 +11,8 @@ using System.Windows.Interop;
 using System.IO;
 using cwber;
 using Newtonsoft.Json;
+using Drabenex.Course.WPF.CourseTestLets;
+using ZAliyunTool;
 namespace Drabenex.Course.WPF.MaterialLibrary
 {
     public partial class MaterialLocalMainWindow : Window

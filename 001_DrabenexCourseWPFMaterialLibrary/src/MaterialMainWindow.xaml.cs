@@ -13,6 +13,8 @@ using System.Windows.Threading;
 using cwber;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using Drabenex.Course.WPF.CourseTestLets;
+using ZAliyunTool;
 
 namespace Drabenex.Course.WPF.MaterialLibrary
 {

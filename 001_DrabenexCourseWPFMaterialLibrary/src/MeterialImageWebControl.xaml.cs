@@ -15,6 +15,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
+using Drabenex.Course.WPF.CourseTestLets;
 
 namespace Drabenex.Course.WPF.MaterialLibrary
 {

@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
+using Drabenex.Course.WPF.CourseTestLets;
 
 namespace Drabenex.Course.WPF.MaterialLibrary
 {

@@ -23,6 +23,7 @@ using System.Runtime.InteropServices;
 using System.Security;
 using System.Windows.Interop;
 using System.Windows.Media.Animation;
+using Drabenex.Course.WPF.CourseTestLets;
 
 namespace Drabenex.Course.WPF.MaterialLibrary
 {
@@ -41,7 +42,7 @@ namespace Drabenex.Course.WPF.MaterialLibrary
         private const int MaxClickInterval = 200; //最大点击间距，单位毫秒
         public string SearchText { get; set; }
 
-        private MeterialLocalImageItem CurrentMeterialLocalImageItem;
+        private MeterialImageItem CurrentMeterialLocalImageItem;
 
         public string PicId { get; set; }
 
@@ -63,7 +64,7 @@ namespace Drabenex.Course.WPF.MaterialLibrary
         /// </summary>
         int pageNumberx = 0;
 
-        List<MeterialLocalImageItem> MeterialLocalImageItemList = new List<MeterialLocalImageItem>();
+        List<MeterialImageItem> MeterialLocalImageItemList = new List<MeterialImageItem>();
 
         public MeterialImageLocalControl()
         {
@@ -474,7 +475,7 @@ namespace Drabenex.Course.WPF.MaterialLibrary
 
                     FileInfo fileInfo = new FileInfo(itx);
                     MeterialImageInfo meterialImageInfo = ConvertToMaterialInfo(fileInfo);
-                    MeterialLocalImageItem meterialImageItem = new MeterialLocalImageItem();
+                    MeterialImageItem meterialImageItem = new MeterialImageItem();
                     meterialImageItem.MouseEnter += MeterialLocalImageItem_MouseEnter;
                     meterialImageItem.MouseLeave += MeterialLocalImageItem_MouseLeave;
                     meterialImageItem.MouseLeftButtonDown += MeterialLocalImageItem_MouseLeftButtonDown;
@@ -515,7 +516,7 @@ namespace Drabenex.Course.WPF.MaterialLibrary
         /// </summary>
         private void MeterialLocalImageItem_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            MeterialLocalImageItem meterialLocalImageItem = sender as MeterialLocalImageItem;
+            MeterialImageItem meterialLocalImageItem = sender as MeterialImageItem;
             if (CurrentMeterialLocalImageItem == meterialLocalImageItem)
             {
                 return;
@@ -575,13 +576,13 @@ namespace Drabenex.Course.WPF.MaterialLibrary
 
         private void MeterialLocalImageItem_MouseLeave(object sender, MouseEventArgs e)
         {
-            MeterialLocalImageItem meterialLocalImageItem = sender as MeterialLocalImageItem;
+            MeterialImageItem meterialLocalImageItem = sender as MeterialImageItem;
             meterialLocalImageItem.SetMouseLeave();
         }
 
         private void MeterialLocalImageItem_MouseEnter(object sender, MouseEventArgs e)
         {
-            MeterialLocalImageItem meterialLocalImageItem = sender as MeterialLocalImageItem;
+            MeterialImageItem meterialLocalImageItem = sender as MeterialImageItem;
             meterialLocalImageItem.SetMouseEnter();
         }
 
@@ -660,7 +661,7 @@ namespace Drabenex.Course.WPF.MaterialLibrary
         /// "LocalImage|path|Guid". The file name is joined without a separator, so
         /// AppoobImageTempPath must end with one.
         /// </summary>
-        public void InsertImage(MeterialLocalImageItem MeterialLocalImageItem)
+        public void InsertImage(MeterialImageItem MeterialImageItem)
         {
 
             if (!Directory.Exists(AppUtil.AppoobImageTempPath))
@@ -672,7 +673,7 @@ namespace Drabenex.Course.WPF.MaterialLibrary
 
             using (var sw = File.CreateText(tempPath))
             {
-                sw.Write("LocalImage|" + MeterialLocalImageItem.MaterialInfo.EntityUrl + "|" + MeterialLocalImageItem.MaterialInfo.Guid);
+                sw.Write("LocalImage|" + MeterialImageItem.MaterialInfo.EntityUrl + "|" + MeterialImageItem.MaterialInfo.Guid);
             }
 
             

@@ -9,6 +9,7 @@ using System.Net;
 using System.Security.Cryptography;
 using System.Text;
 using System.Windows.Media;
+using ZAliyunTool;
 
 namespace Drabenex.Course.WPF.CourseTestLets
 {

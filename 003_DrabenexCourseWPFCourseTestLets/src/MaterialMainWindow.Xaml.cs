@@ -7,6 +7,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
+using Drabenex.Course.WPF.MaterialLibrary;
 
 namespace Drabenex.Course.WPF.CourseTestLets
 {

@@ -4,6 +4,7 @@
  */
 using System.Windows.Media;
 using System.Windows.Controls;
+using Drabenex.Course.WPF.MaterialLibrary;
 namespace Drabenex.Course.WPF.CourseTestLets
 {
     /// <summary>

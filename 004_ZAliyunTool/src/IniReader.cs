@@ -1,11 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Text;
 
 namespace ZAliyunTool
 {
     /// <summary>
-    /// 读取 ini 文件中某节的键值，文件或键不存在时返回空串
+    /// 读写 ini 文件中某节的键值，读时文件或键不存在返回空串
     /// </summary>
     public class IniReader
     {
@@ -40,6 +41,49 @@ namespace ZAliyunTool
                 }
             }
             return "";
+        }
+
+        /// <summary>
+        /// 写入键值：键已在该节中则改写，否则加在节末，节不存在则加在文件末
+        /// </summary>
+        public void IniWriteValue(string section, string key, string value)
+        {
+            var lines = File.Exists(path) ? new List<string>(File.ReadAllLines(path, Encoding.Default)) : new List<string>();
+            int insertAt = -1;
+            string current = null;
+            for (int i = 0; i < lines.Count; i++)
+            {
+                var line = lines[i].Trim();
+                if (line.StartsWith("[") && line.EndsWith("]"))
+                {
+                    current = line.Substring(1, line.Length - 2).Trim();
+                    continue;
+                }
+                if (!string.Equals(current, section, StringComparison.OrdinalIgnoreCase))
+                {
+                    continue;
+                }
+                insertAt = line.Length > 0 ? i + 1 : (insertAt < 0 ? i : insertAt);
+                if (line.Contains("=") && string.Equals(line.Substring(0, line.IndexOf('=')).Trim(), key, StringComparison.OrdinalIgnoreCase))
+                {
+                    lines[i] = key + "=" + value;
+                    File.WriteAllLines(path, lines, Encoding.Default);
+                    return;
+                }
+            }
+            if (insertAt < 0)
+            {
+                int header = lines.FindIndex(l => string.Equals(l.Trim(), "[" + section + "]", StringComparison.OrdinalIgnoreCase));
+                if (header < 0)
+                {
+                    lines.Add("[" + section + "]");
+                    header = lines.Count - 1;
+                }
+                insertAt = header + 1;
+            }
+            lines.Insert(insertAt, key + "=" + value);
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path)));
+            File.WriteAllLines(path, lines, Encoding.Default);
         }
     }
 }
