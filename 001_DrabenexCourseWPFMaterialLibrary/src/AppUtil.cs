@@ -9,7 +9,7 @@ using System.Net;
 using System.Windows;
 using Newtonsoft.Json;
 using System.Windows.Controls;
-using ZAliyunTool;
+using Drabenex.Course.WPF.CourseLibrary.tools;
 namespace Drabenex.Course.WPF.MaterialLibrary
 {
     /// <summary>

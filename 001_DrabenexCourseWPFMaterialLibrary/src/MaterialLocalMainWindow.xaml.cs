@@ -12,7 +12,7 @@ using System.IO;
 using cwber;
 using Newtonsoft.Json;
 using Drabenex.Course.WPF.CourseTestLets;
-using ZAliyunTool;
+using Drabenex.Course.WPF.CourseLibrary.tools;
 namespace Drabenex.Course.WPF.MaterialLibrary
 {
     public partial class MaterialLocalMainWindow : Window

@@ -14,7 +14,7 @@ using cwber;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Drabenex.Course.WPF.CourseTestLets;
-using ZAliyunTool;
+using Drabenex.Course.WPF.CourseLibrary.tools;
 
 namespace Drabenex.Course.WPF.MaterialLibrary
 {

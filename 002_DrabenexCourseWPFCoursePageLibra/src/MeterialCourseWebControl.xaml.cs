@@ -15,6 +15,7 @@ namespace Drabenex.Course.WPF.CoursePageLibrary
     using System.Windows.Threading;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;
+    using Drabenex.Course.WPF.CourseLibrary;
 
     /// <summary>
     ///     MeterialCourseWebControl.xaml 的交互逻辑

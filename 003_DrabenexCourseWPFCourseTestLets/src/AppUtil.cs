@@ -9,7 +9,7 @@ using System.Net;
 using System.Security.Cryptography;
 using System.Text;
 using System.Windows.Media;
-using ZAliyunTool;
+using Drabenex.Course.WPF.CourseLibrary.tools;
 
 namespace Drabenex.Course.WPF.CourseTestLets
 {

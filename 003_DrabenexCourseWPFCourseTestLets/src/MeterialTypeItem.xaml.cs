@@ -5,6 +5,7 @@
 using System.Windows.Media;
 using System.Windows.Controls;
 using Drabenex.Course.WPF.MaterialLibrary;
+using Drabenex.Course.WPF.CourseLibrary;
 namespace Drabenex.Course.WPF.CourseTestLets
 {
     /// <summary>

@@ -20,6 +20,7 @@ using Aliyun.OSS.Common;
 using System.Drawing;
 using System.Xml;
 using System.Xml.Serialization;
+using Drabenex.Course.WPF.CourseLibrary.tools;
 using Timer = System.Windows.Forms.Timer;
 
 namespace ZAliyunTool

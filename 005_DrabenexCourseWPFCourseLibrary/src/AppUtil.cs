@@ -12,6 +12,9 @@ using System.Text;
 using System.Windows;
 using System.Windows.Forms;
 using System.Windows.Media;
+using Drabenex.Course.WPF.CoursePageLibrary;
+using Drabenex.Course.WPF.CourseLibrary.tools;
+using Drabenex.Course.WPF.MaterialLibrary;
 
 namespace Drabenex.Course.WPF.CourseLibrary
 {
@@ -272,7 +275,7 @@ namespace Drabenex.Course.WPF.CourseLibrary
             set;
         }
 
-        private static List<MeterialCourseTypeInfo> meterialCourseTypeInfoList = new List<MeterialCourseTypeInfo>();
+        private static List<MeterialImageTypeInfo> meterialCourseTypeInfoList = new List<MeterialImageTypeInfo>();
 
         /// <summary>
         /// Resolved lazily and cached. Once _AppoobCoursePath is non-empty, the ini file is not
@@ -301,7 +304,7 @@ namespace Drabenex.Course.WPF.CourseLibrary
         }
 
 
-        public static List<MeterialCourseTypeInfo> MeterialCourseTypeInfoList
+        public static List<MeterialImageTypeInfo> MeterialCourseTypeInfoList
         {
             get
             {

@@ -11,6 +11,8 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Threading;
+using Drabenex.Course.WPF.CourseTestLets;
+using Drabenex.Course.WPF.MaterialLibrary;
 
 namespace Drabenex.Course.WPF.CourseLibrary
 {
@@ -238,7 +240,7 @@ namespace Drabenex.Course.WPF.CourseLibrary
                             foreach (var item in json["data"]["result"].ToList())
                             {
                                 MeterialTypeItem item2 = null;
-                                MeterialCourseTypeInfo mtListInfo = null;
+                                MeterialImageTypeInfo mtListInfo = null;
                                 switch (item["module"].ToString())
                                 {
                                     // Only module "3" (pictures) gets a navigation item. Modules 1
@@ -286,9 +288,9 @@ namespace Drabenex.Course.WPF.CourseLibrary
         /// The id, name, module and code keys are required. A missing one throws
         /// NullReferenceException inside the caller's try.
         /// </summary>
-        private MeterialCourseTypeInfo ConvertToMeterialCourseTypeInfo(JToken item)
+        private MeterialImageTypeInfo ConvertToMeterialCourseTypeInfo(JToken item)
         {
-            MeterialCourseTypeInfo course = new MeterialCourseTypeInfo()
+            MeterialImageTypeInfo course = new MeterialImageTypeInfo()
             {
                 Id = item["id"].ToString(),
                 Name = item["name"].ToString(),

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 
-namespace ZAliyunTool
+namespace Drabenex.Course.WPF.CourseLibrary.tools
 {
     /// <summary>
     /// 读写 ini 文件中某节的键值，读时文件或键不存在返回空串
