@@ -50,20 +50,24 @@ namespace Drabenex.Course.WPF.CourseLibrary.tools
         {
             var lines = File.Exists(path) ? new List<string>(File.ReadAllLines(path, Encoding.Default)) : new List<string>();
             int insertAt = -1;
-            string current = null;
+            bool inSection = false;
             for (int i = 0; i < lines.Count; i++)
             {
                 var line = lines[i].Trim();
                 if (line.StartsWith("[") && line.EndsWith("]"))
                 {
-                    current = line.Substring(1, line.Length - 2).Trim();
+                    inSection = string.Equals(line.Substring(1, line.Length - 2).Trim(), section, StringComparison.OrdinalIgnoreCase);
+                    if (inSection)
+                    {
+                        insertAt = i + 1;
+                    }
                     continue;
                 }
-                if (!string.Equals(current, section, StringComparison.OrdinalIgnoreCase))
+                if (!inSection || line.Length == 0)
                 {
                     continue;
                 }
-                insertAt = line.Length > 0 ? i + 1 : (insertAt < 0 ? i : insertAt);
+                insertAt = i + 1;
                 if (line.Contains("=") && string.Equals(line.Substring(0, line.IndexOf('=')).Trim(), key, StringComparison.OrdinalIgnoreCase))
                 {
                     lines[i] = key + "=" + value;
@@ -73,13 +77,8 @@ namespace Drabenex.Course.WPF.CourseLibrary.tools
             }
             if (insertAt < 0)
             {
-                int header = lines.FindIndex(l => string.Equals(l.Trim(), "[" + section + "]", StringComparison.OrdinalIgnoreCase));
-                if (header < 0)
-                {
-                    lines.Add("[" + section + "]");
-                    header = lines.Count - 1;
-                }
-                insertAt = header + 1;
+                lines.Add("[" + section + "]");
+                insertAt = lines.Count;
             }
             lines.Insert(insertAt, key + "=" + value);
             Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path)));
