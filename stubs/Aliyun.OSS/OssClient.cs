@@ -55,8 +55,6 @@ namespace Aliyun.OSS
     public class OssObjectSummary
     {
         public string Key { get; set; }
-        public long Size { get; set; }
-        public string ETag { get; set; }
     }
 
     public class ObjectListing
@@ -156,12 +154,7 @@ namespace Aliyun.OSS
             var xml = XDocument.Parse(Encoding.UTF8.GetString(Send("GET", request.BucketName, null, query, null, null, out _)));
             return new ObjectListing
             {
-                ObjectSummaries = xml.Root.Elements("Contents").Select(c => new OssObjectSummary
-                {
-                    Key = (string)c.Element("Key"),
-                    Size = (long)c.Element("Size"),
-                    ETag = (string)c.Element("ETag")
-                }).ToList()
+                ObjectSummaries = xml.Root.Elements("Contents").Select(c => new OssObjectSummary { Key = (string)c.Element("Key") }).ToList()
             };
         }
 
