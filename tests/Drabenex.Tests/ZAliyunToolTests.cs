@@ -11,6 +11,7 @@ namespace Drabenex.Tests
     /// <summary>
     /// 以 mono 启动 ZAliyunTool.exe，把本地文件夹上传到 OSS 替身服务器
     /// </summary>
+    [Collection("Processes")]
     public class ZAliyunToolTests
     {
         private readonly string work = StubServer.NewTempDir();

@@ -13,10 +13,12 @@ namespace QuavoNo.Classes
     public class MailUtil
     {
         /// <summary>
-        /// This body is empty, so a call sends no mail and has no effect.
+        /// Sends the mail through the system service. The call returns before the service answers.
         /// </summary>
         public static void SendErrorMail(string title, string message)
         {
+            SystemServiceClient client = new SystemServiceClient();
+            client.SendErrorMailAsync(new UserContext(), title, message);
         }
     }
 }
