@@ -118,7 +118,7 @@ namespace ZAliyunTool
         /// <summary>
         /// Last non-empty segment of ServerFilePath, e.g. course_20141127 for
         /// SLCourseFiles/demo/course_20141127/; RemoveServerFiles only considers deleting keys that
-        /// do not contain it.
+        /// do not contain it below the course folder.
         /// </summary>
         private string CourseCode = "";
 
@@ -391,10 +391,11 @@ namespace ZAliyunTool
             this.picProress.BackColor = FormServerFilterFiles2.ToColor(picProressColor);
         }
         /// <summary>
-        /// With arguments, the joined string is split on '|' into twelve positions: local folder,
-        /// server prefix, bucket, access id, key, endpoint host, five proxy fields and the security
-        /// token. Fewer than twelve pieces throws IndexOutOfRangeException. Without arguments only
-        /// textBox1 is filled with the default server prefix.
+        /// With arguments, the joined string is split on '|' into fourteen positions: local folder,
+        /// server prefix, bucket, access id, key, endpoint host, five proxy fields, the security
+        /// token, CourseNo and CourseId. Fewer than fourteen pieces throws
+        /// IndexOutOfRangeException. Without arguments textBox1 is filled with the default server
+        /// prefix and the window grows to show the text boxes and buttons for a manual start.
         /// </summary>
         private void FormServerFilterFiles2_Load(object sender, EventArgs e)
         {
@@ -435,6 +436,9 @@ namespace ZAliyunTool
 
                 this.securityToken = argsArray[11];
 
+                this.CourseNo = argsArray[12];
+                this.CourseId = argsArray[13];
+
                 // E.g. SLCourseFiles/demo/course_20141127/ splits into three non-empty segments
                 // and CourseCode becomes course_20141127.
                 System.Collections.Generic.List<string> serverDirNameArray = ServerFilePath.Split(new char[] { '/' }).Where(p => !string.IsNullOrEmpty(p)).ToList();
@@ -446,6 +450,7 @@ namespace ZAliyunTool
             else
             {
                 this.textBox1.Text = ServerFilePath;
+                this.ClientSize = new Size(listBox1.Right + 12, listBox1.Bottom + 12);
             }
 
         }
@@ -594,12 +599,12 @@ namespace ZAliyunTool
         /// <param name="client"></param>
         private void RemoveServerFiles(OssClient client)
         {
-            // Deletes listed remote objects whose key neither contains CourseCode nor equals the
-            // ServerFileName of a queued file; keys containing CourseCode are kept whether or not
-            // a local file exists.
+            // Deletes listed remote objects whose key below the course folder neither contains
+            // CourseCode nor equals the ServerFileName of a queued file; such keys are kept whether
+            // or not a local file exists.
             foreach (var item in OssObjectSummaryList)
             {
-                if (!item.Key.Contains(CourseCode))
+                if (!item.Key.Replace(ServerFilePath.TrimEnd('/') + "/", "").Contains(CourseCode))
                 {
                     var needDelete = ListNeedUploadFiles.FirstOrDefault(k => k.ServerFileName == item.Key);
 
@@ -750,7 +755,7 @@ namespace ZAliyunTool
                                 conf.ProxyDomain = ProxyDomain;
                             }
                             conf.ConnectionTimeout = -1;
-                            client = new OssClient(new Uri(Endpoint), AccessId, Key, conf);
+                            client = new OssClient(new Uri(Endpoint), AccessId, Key, securityToken, conf);
                             InitServerFiles(client);
                             // InitUpodateFiles and ReadNeedReuploadFiles return early when their
                             // lists are already filled, so the remaining queue is resumed rather
@@ -989,17 +994,20 @@ namespace ZAliyunTool
             catch (Exception ex)
             {
                 SaveErrorToLocal(string.Format("上传失败") + ex.Message + "\r\n" + ex.StackTrace);
+                ReStartUpload();
+                IsReStartUpload = true;
             }
         }
 
         /// <summary>
         /// Runs when BeginPutObject finishes. The queue head is removed only when EndPutObject
-        /// succeeds; on failure it stays at index 0, so the Invoke to the UI thread in finally
-        /// starts the same file again.
+        /// succeeds; on failure it stays at index 0 and the Invoke to the UI thread in finally
+        /// hands over to ReStartUpload, which tries it again after reconnecting.
         /// </summary>
         private void PutObjectCallback(IAsyncResult ar)
         {
             Stream stream = ar.AsyncState as Stream;
+            bool failed = false;
             try
             {
                 client.EndPutObject(ar);
@@ -1013,6 +1021,7 @@ namespace ZAliyunTool
             catch (Exception ex)
             {
                 SaveErrorToLocal(string.Format("上传失败") + ex.Message + "\r\n" + ex.StackTrace);
+                failed = true;
             }
             finally
             {
@@ -1023,6 +1032,12 @@ namespace ZAliyunTool
 
                 this.Invoke(new Action(() =>
                 {
+                    if (failed)
+                    {
+                        ReStartUpload();
+                        IsReStartUpload = true;
+                        return;
+                    }
                     StartUploadFiles(client);
                 }));
             }
@@ -1146,8 +1161,6 @@ namespace ZAliyunTool
                                 {
                                     ListNeedUploadFiles.RemoveAt(0);
                                 }
-
-                                backThreadCount--;
 
                                 StartUploadFiles(client);
                             }));
