@@ -396,7 +396,7 @@ namespace QuavoNo
                         case "open":
                             if (Application.Current.Host.InitParams.ContainsKey("path"))
                             {
-                                string path = Application.Current.Host.InitParams["path"];
+                                string path = Application.Current.Host.InitParams["path"].Replace("☃", ",");
                                 if (File.Exists(path))
                                 {
                                     EnvironmentManager.IsInitAppAndOpenFile = true;

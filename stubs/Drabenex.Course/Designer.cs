@@ -2,9 +2,10 @@
  * Plain stand-in for the course designer libraries (Drabenex.Course, Drabenex.Course.Designer),
  * which this repo does not hold: a whole designer program that would outgrow its only caller,
  * QuavoNo's App. It holds only the members App calls. Pages and view models show and edit
- * nothing; what App's start and exit rest on is done for real: the folders under Documents\Ke\,
- * starting and ending helper processes, and opening the PowerPoint file the start asked to import
- * once the main window has loaded.
+ * nothing; the mobile container names the course file it opens in the window title and on
+ * standard output. What App's start and exit rest on is done for real: the folders under
+ * Documents\Ke\, starting and ending helper processes, and opening the PowerPoint file the start
+ * asked to import once the main window has loaded.
  */
 using System;
 using System.Diagnostics;
@@ -123,6 +124,11 @@ namespace Drabenex.Course.View
         public bool DontInit { get; set; }
         public event EventHandler AfterMainWindowLoaded;
 
+        internal void OnMainWindowLoaded()
+        {
+            AfterMainWindowLoaded?.Invoke(this, EventArgs.Empty);
+        }
+
         public void HideFileOptions()
         {
         }
@@ -133,8 +139,11 @@ namespace Drabenex.Course.UI
 {
     public class CourseMobileContainer : UserControl
     {
+        /// <summary>打开课件：窗口标题换成文件名，并在标准输出上写出打开的文件</summary>
         public void OpenFile(FileInfo file)
         {
+            Application.Current.MainWindow.Title = file.Name;
+            Console.WriteLine("[Designer] " + file.FullName);
         }
     }
 }
@@ -143,7 +152,22 @@ namespace Drabenex.Course.Designer
 {
     public class DesignerMainPage : UserControl
     {
-        public UIElement TccContent { get; set; }
+        private UIElement tccContent;
+
+        /// <summary>放进主页的课件页在主窗口载入后收到 AfterMainWindowLoaded</summary>
+        public UIElement TccContent
+        {
+            get { return tccContent; }
+            set
+            {
+                tccContent = value;
+                var page = value as Drabenex.Course.View.CourseMainPage;
+                if (page != null)
+                {
+                    Dispatcher.BeginInvoke(page.OnMainWindowLoaded);
+                }
+            }
+        }
     }
 }
 
@@ -159,7 +183,7 @@ namespace Drabenex.Course.ViewModel
     {
         public CourseFileInfo CheckFileWithStartParam(FileInfo file)
         {
-            return new CourseFileInfo();
+            return file.Exists ? new CourseFileInfo() : null;
         }
 
         public void OpenFile()

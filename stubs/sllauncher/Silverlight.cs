@@ -144,8 +144,9 @@ namespace System.Windows
                             return assembly;
                         }
                     }
-                    catch (BadImageFormatException)
+                    catch (Exception)
                     {
+                        // 不是程序集的文件（如空文件）跳过：.NET 报 BadImageFormatException，Mono 报 OutOfMemoryException
                     }
                 }
                 return null;

@@ -26,26 +26,30 @@ namespace Drabenex.Tests
         }
 
         /// <summary>
-        /// 按安装布局放好设计器程序集，启动程序；返回的进程在标准输入关闭时退出
+        /// 按安装布局放好设计器程序集（设计器库只在 Ke/Standard/Assembly 下，其余为空文件），在自己的
+        /// 进程命名空间里先启动 helpers 再启动程序，使退出时按名称结束的只是这里启动的进程；返回的进程在
+        /// 标准输入关闭、程序退出且 helpers 都已结束时退出
         /// </summary>
-        private Process Start(string initParams, int servicePort = 8731)
+        private Process Start(string initParams, int servicePort = 8731, params string[] helpers)
         {
             Directory.CreateDirectory(Home("Ke/Standard/Assembly"));
             var app = File.ReadAllText(Path.Combine(StubServer.RepoRoot, "006_QuavoNo", "src", "App.xaml.cs"));
             foreach (var name in app.Split('"').Where(s => s.EndsWith(".dll")))
                 File.WriteAllBytes(Home("Ke/Standard/Assembly/" + name), new byte[0]);
             var bin = AppDomain.CurrentDomain.BaseDirectory;
+            File.Copy(Path.Combine(bin, "Drabenex.Course.dll"), Home("Ke/Standard/Assembly/Drabenex.Course.dll"), true);
             var appDir = Path.Combine(work, "app");
             Directory.CreateDirectory(appDir);
-            foreach (var file in new[] { "QuavoNo.dll", "sllauncher.exe", "Drabenex.Course.dll", "GalaSoft.MvvmLight.dll", "CommonServiceLocator.dll" })
+            foreach (var file in new[] { "QuavoNo.dll", "sllauncher.exe", "GalaSoft.MvvmLight.dll", "CommonServiceLocator.dll" })
                 File.Copy(Path.Combine(bin, file), Path.Combine(appDir, file));
             File.WriteAllText(Path.Combine(appDir, "ServiceReferences.ClientConfig"),
                 File.ReadAllText(Path.Combine(bin, "ServiceReferences.ClientConfig")).Replace(":8731/", ":" + servicePort + "/"));
-            var info = new ProcessStartInfo("mono", "sllauncher.exe QuavoNo.dll \"appdatapath=" + Path.Combine(work, "data") + "," + initParams + "\"")
+            var info = new ProcessStartInfo("unshare", "-r --pid --fork --kill-child --mount-proc sh -c 'p=$1; shift; for h; do \"$h\" 60 & done; mono sllauncher.exe QuavoNo.dll \"$p\"; wait' sh \"appdatapath=" + Path.Combine(work, "data") + "," + initParams + "\" " + string.Join(" ", helpers.Select(h => "\"" + h + "\"")))
             {
                 WorkingDirectory = appDir,
                 UseShellExecute = false,
-                RedirectStandardInput = true
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true
             };
             info.EnvironmentVariables["HOME"] = Home("");
             info.EnvironmentVariables["MONO_IOMAP"] = "all";
@@ -99,19 +103,35 @@ namespace Drabenex.Tests
             {
                 var exe = Path.Combine(work, name);
                 File.Copy("/bin/sleep", exe);
-                return Process.Start(new ProcessStartInfo(exe, "60") { UseShellExecute = false });
-            }).ToList();
+                return exe;
+            }).ToArray();
             Directory.CreateDirectory(Home("Ke/CopyJs"));
             File.WriteAllText(Home("Ke/CopyJs/page.js"), "");
             File.WriteAllText(Home("Ke/starttime.info"), "");
-            using (var process = Start("action=open"))
+            using (var process = Start("action=open", 8731, helpers))
             {
                 process.StandardInput.Close();
-                Assert.True(process.WaitForExit(30000));
+                var exited = process.WaitForExit(30000);
+                if (!exited) process.Kill();
+                Assert.True(exited, "helpers left running");
             }
-            Assert.All(helpers, helper => Assert.True(helper.WaitForExit(5000)));
             Assert.False(File.Exists(Home("Ke/starttime.info")));
             Assert.False(Directory.Exists(Home("Ke/CopyJs")));
+        }
+
+        [Fact]
+        public void OpenTurnsTheSnowmenOfThePathBackIntoCommas()
+        {
+            var course = Path.Combine(work, "a,b.osc");
+            File.WriteAllText(course, "");
+            using (var process = Start("action=open,path=" + course.Replace(",", "☃")))
+            {
+                var line = process.StandardOutput.ReadLineAsync();
+                var printed = line.Wait(30000);
+                process.StandardInput.Close();
+                Assert.True(printed && line.Result == "[Designer] " + course, "course not opened");
+                Assert.True(process.WaitForExit(30000));
+            }
         }
     }
 }
