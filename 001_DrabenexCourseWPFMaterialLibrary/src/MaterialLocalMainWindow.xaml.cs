@@ -49,6 +49,10 @@ namespace Drabenex.Course.WPF.MaterialLibrary
         {
             // ApImageLocalPath must name a file. Resource.ini sits beside it and uses a section
             // named after that file.
+            if (string.IsNullOrEmpty(AppUtil.ApImageLocalPath))
+            {
+                return;
+            }
             var tmpfile = new FileInfo(AppUtil.ApImageLocalPath);
             string tmpinifile = tmpfile.DirectoryName + "\\Resource.ini";
             IniReader tmpIni = new IniReader(tmpinifile);
@@ -65,7 +69,7 @@ namespace Drabenex.Course.WPF.MaterialLibrary
                 tmp.MouseEnter += meterialTypeItem_MouseEnter;
                 tmp.MouseLeave += new MouseEventHandler(meterialTypeItem_MouseLeave);
                 tmp.MouseLeftButtonDown += meterialTypeItem_MouseLeftButtonDown;
-                var tmpInfo = new MeterialImageTypeInfo() { Name = tmppath.Name, Code = tmppath.Name, Path = tmppath.FullName };
+                var tmpInfo = new MeterialImageTypeInfo() { Name = tmppath.Name, Code = tmppath.FullName, Path = tmppath.FullName };
                 tmp.MeterialImageTypeInfo = tmpInfo;
                 tmp.InitValue();
                 spJingtaiSucai.Children.Add(tmp);

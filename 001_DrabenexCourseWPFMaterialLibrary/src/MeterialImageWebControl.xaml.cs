@@ -37,6 +37,10 @@ namespace Drabenex.Course.WPF.MaterialLibrary
         private bool isLoading = false;
         private bool isScroll = false;
         private int pageNumberx = 0;
+        /// <summary>
+        /// 当前列表的每页个数：由窗口大小算出，滚动追加沿用
+        /// </summary>
+        private string listPageSize = "30";
         private List<MeterialImageItem> MeterialImageItemList = new List<MeterialImageItem>();
 
         /// <summary>
@@ -64,6 +68,7 @@ namespace Drabenex.Course.WPF.MaterialLibrary
             this.tbRiqi.MouseLeftButtonDown += new MouseButtonEventHandler(tbRiqi_MouseLeftButtonDown);
 
             this.svWP.ScrollChanged += new ScrollChangedEventHandler(svWP_ScrollChanged);
+            this.pageControl.MouseWheel += new MouseWheelEventHandler(MeterialImageWebControl_MouseWheel);
         }
 
         void svWP_ScrollChanged(object sender, ScrollChangedEventArgs e)
@@ -167,9 +172,8 @@ namespace Drabenex.Course.WPF.MaterialLibrary
         }
 
         /// <summary>
-        /// Apart from changing the filters, the index argument has little effect: InitWebListData
-        /// always restarts from page 0 and ignores the number it is given. Clicking a package
-        /// search always goes to page 0.
+        /// Loads page index of the current filters. Clicking a package search always goes to page
+        /// 0.
         /// </summary>
         private void GotoPage(int index = 0)
         {
@@ -414,11 +418,11 @@ namespace Drabenex.Course.WPF.MaterialLibrary
         public void InitWebListData(string pageNumber = "0", string pageSize = "30", string classType = "", string searchText = "", string picId = "")
         {
             isLoading = true;
-            // Scrolling appends to the list, so it keeps both the counter and the current items.
-            // Every other caller starts over from page 0.
+            // Scrolling appends the next page in the same page size, so it keeps both the counter
+            // and the current items. Every other caller starts over at the page it asks for.
             if (!isScroll)
             {
-                pageNumberx = 0;
+                pageNumberx = System.Convert.ToInt32(pageNumber);
                 DisposeWebListData();
                 //计算页数
                 int columnNum = 0;
@@ -430,9 +434,14 @@ namespace Drabenex.Course.WPF.MaterialLibrary
                 // 20.
                 rowNum = System.Convert.ToInt32(AppUtil.AppHeight - 40) / 172 + 1;
                 pageSize = (columnNum * rowNum).ToString();
+                listPageSize = pageSize;
+            }
+            else
+            {
+                pageSize = listPageSize;
             }
             string url = "http://" + AppUtil.AppRemoteServe + "/material/queryPage?pageNumber={0}&pageSize={1}&typeCode={2}&q={3}&isClient=true&isFlow=true";
-            url = string.Format(url, pageNumberx, pageSize, classType, searchText);
+            url = string.Format(url, pageNumberx, pageSize, classType, Uri.EscapeDataString(searchText ?? ""));
             if (!string.IsNullOrEmpty(picId))
             {
                 url = url + "&pacId=" + picId;
@@ -447,7 +456,7 @@ namespace Drabenex.Course.WPF.MaterialLibrary
             {
                 if (!string.IsNullOrEmpty(this.SearchTip))
                 {
-                    url = url + "&tip=" + this.SearchTip;
+                    url = url + "&tip=" + Uri.EscapeDataString(this.SearchTip);
                 }
             }
             isGoPage = false;

@@ -42,7 +42,7 @@ namespace Drabenex.Course.WPF.MaterialLibrary
         private const int MaxClickInterval = 200; //最大点击间距，单位毫秒
         public string SearchText { get; set; }
 
-        private MeterialImageItem CurrentMeterialLocalImageItem;
+        private MeterialLocalImageItem CurrentMeterialLocalImageItem;
 
         public string PicId { get; set; }
 
@@ -64,7 +64,28 @@ namespace Drabenex.Course.WPF.MaterialLibrary
         /// </summary>
         int pageNumberx = 0;
 
-        List<MeterialImageItem> MeterialLocalImageItemList = new List<MeterialImageItem>();
+        List<MeterialLocalImageItem> MeterialLocalImageItemList = new List<MeterialLocalImageItem>();
+
+        /// <summary>
+        /// 承载本控件的本地图库窗口；在素材库主窗口中为 null
+        /// </summary>
+        private MaterialLocalMainWindow LocalMainWindow
+        {
+            get { return Window.GetWindow(this) as MaterialLocalMainWindow; }
+        }
+
+        /// <summary>
+        /// 当前选中的本地分类：本地图库窗口或素材库主窗口中的
+        /// </summary>
+        private MeterialTypeItem CurrentLocalTypeItem
+        {
+            get { return LocalMainWindow != null ? LocalMainWindow.CurrentMeterialTypeItem : AppUtil.MaterialMainWindow.CurrentLocalMeterialTypeItem; }
+        }
+
+        /// <summary>
+        /// 当前列表的每页个数：第 0 页的新列表定下它，翻页与滚动追加沿用
+        /// </summary>
+        private string listPageSize = "30";
 
         public MeterialImageLocalControl()
         {
@@ -77,11 +98,12 @@ namespace Drabenex.Course.WPF.MaterialLibrary
             tbSearch.MouseLeftButtonDown += imgSearchButton_MouseLeftButtonDown;
             imgXiaLa.MouseLeftButtonDown += imgXiaLa_MouseLeftButtonDown;
             svWP.ScrollChanged += svWP_ScrollChanged;
+            pageControl.MouseWheel += MeterialImageLocalControl_MouseWheel;
             
         }
 
         /// <summary>
-        /// Loads the next 30 files when the user scrolls down to within 50 pixels of the bottom.
+        /// Loads the next page when the user scrolls down to within 50 pixels of the bottom.
         /// The branch picks the filter: picture search, a set PicId, or the current folder plus the
         /// search text.
         /// </summary>
@@ -108,9 +130,9 @@ namespace Drabenex.Course.WPF.MaterialLibrary
                         else
                         {
                             string code = "";
-                            if (AppUtil.MaterialMainWindow.CurrentMeterialTypeItem != null)
+                            if (CurrentLocalTypeItem != null)
                             {
-                                code = AppUtil.MaterialMainWindow.CurrentMeterialTypeItem.MeterialImageTypeInfo.Code;
+                                code = CurrentLocalTypeItem.MeterialImageTypeInfo.Code;
                             }
 
                             InitLocalListData("", "30", code, SearchText);
@@ -160,9 +182,9 @@ namespace Drabenex.Course.WPF.MaterialLibrary
         void GotoPage(int index=0)
         {
             string code = "";
-            if (AppUtil.MaterialMainWindow.CurrentLocalMeterialTypeItem != null)
+            if (CurrentLocalTypeItem != null)
             {
-                code = AppUtil.MaterialMainWindow.CurrentLocalMeterialTypeItem.MeterialImageTypeInfo.Code;
+                code = CurrentLocalTypeItem.MeterialImageTypeInfo.Code;
             }
             InitLocalListData(index.ToString(), "30", code, SearchText);
         }
@@ -232,15 +254,22 @@ namespace Drabenex.Course.WPF.MaterialLibrary
             // file in LocalFiles is a candidate.
             if (IsSearchAll)
                 {
-                    AppUtil.MaterialMainWindow.SetEmptyMeterialLocalTypeItem();
+                    if (LocalMainWindow != null)
+                    {
+                        LocalMainWindow.SetEmptyMeterialTypeItem();
+                    }
+                    else
+                    {
+                        AppUtil.MaterialMainWindow.SetEmptyMeterialLocalTypeItem();
+                    }
                     InitLocalListData("0","30", "", SearchText);
                 }
                 else
                 {
                     string code = "";
-                    if (AppUtil.MaterialMainWindow.CurrentLocalMeterialTypeItem != null)
+                    if (CurrentLocalTypeItem != null)
                     {
-                        code = AppUtil.MaterialMainWindow.CurrentLocalMeterialTypeItem.MeterialImageTypeInfo.Code;
+                        code = CurrentLocalTypeItem.MeterialImageTypeInfo.Code;
                     }
                     InitLocalListData("0","30", code, SearchText);
                 }
@@ -269,9 +298,9 @@ namespace Drabenex.Course.WPF.MaterialLibrary
         {
             int k = Convert.ToInt32(sender);
             string forderPath = "";
-            if (AppUtil.MaterialMainWindow.CurrentLocalMeterialTypeItem != null)
+            if (CurrentLocalTypeItem != null)
             {
-                forderPath = AppUtil.MaterialMainWindow.CurrentLocalMeterialTypeItem.MeterialImageTypeInfo.Code;
+                forderPath = CurrentLocalTypeItem.MeterialImageTypeInfo.Code;
             }
             InitLocalListData(k.ToString(), "30", forderPath, SearchText);
         }
@@ -382,17 +411,22 @@ namespace Drabenex.Course.WPF.MaterialLibrary
         }
 
         /// <summary>
-        /// Builds one page of tiles from AppUtil.LocalFiles. The page loaded is pageNumberx, not
-        /// the pageNumber argument. A call made outside a scroll resets it to 0 and clears the list
-        /// first.
+        /// Builds one page of tiles from AppUtil.LocalFiles. A call made outside a scroll clears the
+        /// list and loads the pageNumber argument; a scroll appends page pageNumberx. The page size
+        /// is the one given with page 0 of the listing.
         /// </summary>
         public void InitLocalListData(string pageNumber = "0",string pageSize="30",string forderPath="",string searchText="")
         {
             isLoading = true;
             
+            if (pageNumber == "0" && !isScroll)
+            {
+                listPageSize = pageSize;
+            }
+            pageSize = listPageSize;
             if(!isScroll)
             {
-                pageNumberx = 0;
+                pageNumberx = Convert.ToInt32(pageNumber);
                 DisposeLocalListData();
             }
 
@@ -453,7 +487,7 @@ namespace Drabenex.Course.WPF.MaterialLibrary
             {
                 pageCount++;
             }
-            int pageSizex = 30;
+            int pageSizex = pageSizeInt;
             // Only the last page may be short. Example: with 65 files, page 2 holds 65 - 60 = 5.
             if (pageNumberInt + 1 == pageCount)
             {
@@ -475,7 +509,7 @@ namespace Drabenex.Course.WPF.MaterialLibrary
 
                     FileInfo fileInfo = new FileInfo(itx);
                     MeterialImageInfo meterialImageInfo = ConvertToMaterialInfo(fileInfo);
-                    MeterialImageItem meterialImageItem = new MeterialImageItem();
+                    MeterialLocalImageItem meterialImageItem = new MeterialLocalImageItem();
                     meterialImageItem.MouseEnter += MeterialLocalImageItem_MouseEnter;
                     meterialImageItem.MouseLeave += MeterialLocalImageItem_MouseLeave;
                     meterialImageItem.MouseLeftButtonDown += MeterialLocalImageItem_MouseLeftButtonDown;
@@ -516,7 +550,7 @@ namespace Drabenex.Course.WPF.MaterialLibrary
         /// </summary>
         private void MeterialLocalImageItem_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            MeterialImageItem meterialLocalImageItem = sender as MeterialImageItem;
+            MeterialLocalImageItem meterialLocalImageItem = sender as MeterialLocalImageItem;
             if (CurrentMeterialLocalImageItem == meterialLocalImageItem)
             {
                 return;
@@ -558,13 +592,13 @@ namespace Drabenex.Course.WPF.MaterialLibrary
                 // outside ApplocalImagePath.
                 tbDesc.Text = "该素材来自于本地素材库"; 
                 
-                if (AppUtil.MaterialMainWindow.CurrentLocalMeterialTypeItem!=null)
+                if (CurrentLocalTypeItem!=null)
                 {
-                    if (AppUtil.CommonSucaiPath == AppUtil.MaterialMainWindow.CurrentLocalMeterialTypeItem.MeterialImageTypeInfo.Code)
+                    if (AppUtil.CommonSucaiPath == CurrentLocalTypeItem.MeterialImageTypeInfo.Code)
                     {
                         tbDesc.Text = "该素材来自于临时的常用素材";
                     }
-                    else if (!AppUtil.MaterialMainWindow.CurrentLocalMeterialTypeItem.MeterialImageTypeInfo.Code.StartsWith(AppUtil.ApplocalImagePath)) //存储目录外部的
+                    else if (!CurrentLocalTypeItem.MeterialImageTypeInfo.Code.StartsWith(AppUtil.ApplocalImagePath)) //存储目录外部的
                     {
                         tbDesc.Text = AppUtil.AppImageLocalDesc;
                     }
@@ -576,13 +610,13 @@ namespace Drabenex.Course.WPF.MaterialLibrary
 
         private void MeterialLocalImageItem_MouseLeave(object sender, MouseEventArgs e)
         {
-            MeterialImageItem meterialLocalImageItem = sender as MeterialImageItem;
+            MeterialLocalImageItem meterialLocalImageItem = sender as MeterialLocalImageItem;
             meterialLocalImageItem.SetMouseLeave();
         }
 
         private void MeterialLocalImageItem_MouseEnter(object sender, MouseEventArgs e)
         {
-            MeterialImageItem meterialLocalImageItem = sender as MeterialImageItem;
+            MeterialLocalImageItem meterialLocalImageItem = sender as MeterialLocalImageItem;
             meterialLocalImageItem.SetMouseEnter();
         }
 
@@ -661,7 +695,7 @@ namespace Drabenex.Course.WPF.MaterialLibrary
         /// "LocalImage|path|Guid". The file name is joined without a separator, so
         /// AppoobImageTempPath must end with one.
         /// </summary>
-        public void InsertImage(MeterialImageItem MeterialImageItem)
+        public void InsertImage(MeterialLocalImageItem MeterialLocalImageItem)
         {
 
             if (!Directory.Exists(AppUtil.AppoobImageTempPath))
@@ -673,7 +707,7 @@ namespace Drabenex.Course.WPF.MaterialLibrary
 
             using (var sw = File.CreateText(tempPath))
             {
-                sw.Write("LocalImage|" + MeterialImageItem.MaterialInfo.EntityUrl + "|" + MeterialImageItem.MaterialInfo.Guid);
+                sw.Write("LocalImage|" + MeterialLocalImageItem.MaterialInfo.EntityUrl + "|" + MeterialLocalImageItem.MaterialInfo.Guid);
             }
 
             

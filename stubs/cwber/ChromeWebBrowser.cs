@@ -1,10 +1,9 @@
 /*
  * Plain stand-in for the embedded Chrome browser control of the cwber library, which can't be had
- * here. It renders nothing: it keeps the address it was asked to open and shows it as text, so the
- * windows that host it can load and run.
+ * here. It is a Windows Forms control, as the windows host it in a WindowsFormsHost, and renders
+ * nothing: it shows the address it was asked to open as text.
  */
-using System;
-using System.Windows.Controls;
+using System.Windows.Forms;
 
 namespace Sashulin
 {
@@ -13,14 +12,10 @@ namespace Sashulin
         public string CachePath { get; set; }
     }
 
-    public class ChromeWebBrowser : ContentControl, IDisposable
+    public class ChromeWebBrowser : Label
     {
-        public CSharpBrowserSettings Settings { get; private set; }
-        public string Url { get; private set; }
-
         public void Initialize(CSharpBrowserSettings settings)
         {
-            Settings = settings;
         }
 
         public void Validate()
@@ -29,19 +24,7 @@ namespace Sashulin
 
         public void OpenUrl(string url)
         {
-            Url = url;
-            Content = url;
-        }
-
-        public void Refresh()
-        {
-            Content = Url;
-        }
-
-        public void Dispose()
-        {
-            Url = null;
-            Content = null;
+            Text = url;
         }
     }
 }

@@ -45,7 +45,7 @@ namespace Drabenex.Tests
             foreach (var file in new[] { "ZAliyunTool.exe", "Aliyun.OSS.dll" })
                 File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file), Path.Combine(app, file));
             Directory.CreateDirectory(Path.Combine(work, "skin"));
-            File.Copy(Path.Combine(StubServer.RepoRoot, "004_ZAliyunTool", "skin", "default.ini"), Path.Combine(work, "skin", "default.ini"));
+            File.Copy(Path.Combine(StubServer.RepoRoot, "skin", "default.ini"), Path.Combine(work, "skin", "default.ini"));
             var info = new ProcessStartInfo("mono", "ZAliyunTool.exe \"" + Path.Combine(work, "local") + "|pre/c1|bk|id1|" + key + "|127.0.0.1:" + port + "||||||" + token + "|NO1|ID1\"")
             {
                 WorkingDirectory = app,
@@ -259,7 +259,7 @@ namespace Drabenex.Tests
         {
             var skin = Path.Combine(new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Parent.FullName, "skin");
             Directory.CreateDirectory(skin);
-            File.Copy(Path.Combine(StubServer.RepoRoot, "004_ZAliyunTool", "skin", "default.ini"), Path.Combine(skin, "default.ini"), true);
+            File.Copy(Path.Combine(StubServer.RepoRoot, "skin", "default.ini"), Path.Combine(skin, "default.ini"), true);
             using (var form = new FormServerFilterFiles2(new string[0]))
             {
                 form.Show();
