@@ -59,6 +59,11 @@ namespace Drabenex.Course.WPF.CoursePageLibrary
         private int pageNumberx = 0;
 
         /// <summary>
+        ///     当前列表的每页个数：由窗口大小算出，滚动追加沿用
+        /// </summary>
+        private string listPageSize = "30";
+
+        /// <summary>
         ///     根据图片搜索
         /// </summary>
         public string PicId { get; set; }
@@ -112,6 +117,7 @@ namespace Drabenex.Course.WPF.CoursePageLibrary
             this.tbRiqi.MouseLeftButtonDown += new MouseButtonEventHandler(this.tbRiqi_MouseLeftButtonDown);
 
             this.svWP.ScrollChanged += new ScrollChangedEventHandler(this.svWP_ScrollChanged);
+            this.pageControl.MouseWheel += new MouseWheelEventHandler(this.MeterialImageWebControl_MouseWheel);
 
             Application.Current.MainWindow.SizeChanged += new SizeChangedEventHandler(this.MainWindow_SizeChanged);
         }
@@ -578,6 +584,12 @@ namespace Drabenex.Course.WPF.CoursePageLibrary
                 }
 
                 pageSize = (num * heigyNum).ToString();
+                this.listPageSize = pageSize;
+                this.pageNumberx = Convert.ToInt32(pageNumber);
+            }
+            else
+            {
+                pageSize = this.listPageSize;
             }
 
             this.isLoading = true;

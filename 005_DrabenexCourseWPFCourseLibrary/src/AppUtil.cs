@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.NetworkInformation;
 using System.Security.Cryptography;
@@ -98,7 +99,8 @@ namespace Drabenex.Course.WPF.CourseLibrary
         public static string AppIISDataPath = AppoobCoursePath + "IISData.info";
 
         public static string AppIISPath = AppoobCoursePath + "IISData\\";
-        public static List<JObject> LocalJObjects = new List<JObject>();
+        // 已下载课件的记录：CourseList.info 中每条 JSON 后跟一行 ^^^^^
+        public static List<JObject> LocalJObjects = File.Exists(AppoobCourseListInfoPath) ? File.ReadAllText(AppoobCourseListInfoPath).Split(new[] { "^^^^^" }, StringSplitOptions.None).Where(k => !string.IsNullOrWhiteSpace(k)).Select(k => JObject.Parse(k)).ToList() : new List<JObject>();
         /// <summary>
         /// Pushes the skin colours into application resources, then loads server hosts and proxy
         /// settings. Any DynamicResource brush in the XAML that is read before this runs has no
