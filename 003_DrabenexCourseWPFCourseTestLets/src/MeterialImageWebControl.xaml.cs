@@ -39,6 +39,10 @@ namespace Drabenex.Course.WPF.CourseTestLets
         /// 页面加载计数器
         /// </summary>
         private int pageNumber = 0;
+        /// <summary>
+        /// 当前列表的每页个数：由窗口大小算出，滚动追加沿用
+        /// </summary>
+        private string listPageSize = "16";
         public MeterialImageWebControl()
         {
             this.InitializeComponent();
@@ -280,6 +284,11 @@ namespace Drabenex.Course.WPF.CourseTestLets
                 CampusTypeRe.Fill = Application.Current.Resources["DefaultColor1"] as Brush;
                 CampusTypeTxt.Foreground = Application.Current.Resources["TopXXColor2"] as Brush;
             }
+            else if (AppUtil.ApImageTip == "热点")
+            {
+                HotDTypeRe.Fill = Application.Current.Resources["DefaultColor1"] as Brush;
+                HotDTypeTxt.Foreground = Application.Current.Resources["TopXXColor2"] as Brush;
+            }
             if (AppUtil.ApImageChooseType == "Pipei")
             {
                 hotdot.Visibility = Visibility.Collapsed;
@@ -340,6 +349,11 @@ namespace Drabenex.Course.WPF.CourseTestLets
                     j = Convert.ToInt32(AppUtil.AppHeight - 60) / (298 + 22) + 1;
                 }
                 pageSize = (i * j).ToString();
+                listPageSize = pageSize;
+            }
+            else
+            {
+                pageSize = listPageSize;
             }
             isLoading = true;
 
