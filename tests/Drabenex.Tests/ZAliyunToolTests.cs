@@ -36,6 +36,14 @@ namespace Drabenex.Tests
         }
 
         /// <summary>
+        /// 在 work/oss 上启动 OSS 替身服务器
+        /// </summary>
+        private StubServer Oss(string options = "")
+        {
+            return new StubServer("oss_server.py", "--root \"" + Path.Combine(work, "oss") + "\" " + options);
+        }
+
+        /// <summary>
         /// 启动上传工具，日志写在 work/KeLogs 下
         /// </summary>
         private Process Start(int port, string key = "k1", string token = "")
@@ -104,7 +112,7 @@ namespace Drabenex.Tests
             Local(Path.Combine("img", "b.css"), "body{}");
             var big = new string('x', 1100 * 1024) + "end";
             Local(Path.Combine("img", "big.js"), big);
-            using (var oss = new StubServer("oss_server.py", "--root \"" + Path.Combine(work, "oss") + "\" --access-id id1 --access-key k1"))
+            using (var oss = Oss("--access-id id1 --access-key k1"))
             {
                 Assert.Equal("1", Run(oss.Port));
             }
@@ -124,7 +132,7 @@ namespace Drabenex.Tests
             Directory.CreateDirectory(Path.Combine(work, "oss", "bk"));
             File.WriteAllText(Path.Combine(work, "oss", "bk", Uri.EscapeDataString("pre/c1/keep.txt")), "old keep");
             File.WriteAllText(Path.Combine(work, "oss", "bk", Uri.EscapeDataString("pre/c1/redo.txt")), "old redo");
-            using (var oss = new StubServer("oss_server.py", "--root \"" + Path.Combine(work, "oss") + "\""))
+            using (var oss = Oss())
             {
                 Assert.Equal("1", Run(oss.Port));
             }
@@ -137,7 +145,7 @@ namespace Drabenex.Tests
         {
             var big = new string('r', 700 * 1024) + new string('s', 400 * 1024);
             Local("big.js", big);
-            using (var oss = new StubServer("oss_server.py", "--root \"" + Path.Combine(work, "oss") + "\""))
+            using (var oss = Oss())
             {
                 var web = new WebClient();
                 var uploadId = Initiate(web, oss.Port, "pre/c1/big.js");
@@ -155,7 +163,7 @@ namespace Drabenex.Tests
         public void RefusedCredentialsEndWithTheirStatus(string key, string token, string status)
         {
             Local("a.txt", "hello");
-            using (var oss = new StubServer("oss_server.py", "--root \"" + Path.Combine(work, "oss") + "\" --access-id id1 --access-key k1 --token good"))
+            using (var oss = Oss("--access-id id1 --access-key k1 --token good"))
             {
                 Assert.Equal(status, Run(oss.Port, key, token));
             }
@@ -167,7 +175,7 @@ namespace Drabenex.Tests
         {
             Local("a.txt", "hello");
             int port;
-            using (var oss = new StubServer("oss_server.py", "--root \"" + Path.Combine(work, "oss") + "\"")) port = oss.Port;
+            using (var oss = Oss()) port = oss.Port;
             Assert.Equal("4", Run(port));
         }
 
@@ -178,7 +186,7 @@ namespace Drabenex.Tests
             Directory.CreateDirectory(Path.Combine(work, "oss", "bk"));
             foreach (var key in new[] { "pre/c1/stale.txt", "pre/c1/c1.osc", "pre/c10/other.txt" })
                 File.WriteAllText(Path.Combine(work, "oss", "bk", Uri.EscapeDataString(key)), "old");
-            using (var oss = new StubServer("oss_server.py", "--root \"" + Path.Combine(work, "oss") + "\""))
+            using (var oss = Oss())
             {
                 Assert.Equal("1", Run(oss.Port));
             }
@@ -192,7 +200,7 @@ namespace Drabenex.Tests
         {
             var big = new string('t', 1100 * 1024);
             Local("big.js", big);
-            using (var oss = new StubServer("oss_server.py", "--root \"" + Path.Combine(work, "oss") + "\" --token good"))
+            using (var oss = Oss("--token good"))
             {
                 var web = new WebClient();
                 web.Headers["x-oss-security-token"] = "good";
@@ -208,7 +216,7 @@ namespace Drabenex.Tests
         {
             for (int i = 0; i < 200; i++) Local("f" + i + ".txt", "x");
             Process process;
-            using (var oss = new StubServer("oss_server.py", "--root \"" + Path.Combine(work, "oss") + "\""))
+            using (var oss = Oss())
             {
                 process = Start(oss.Port);
                 while (!Directory.Exists(Path.Combine(work, "oss", "bk")) && !process.HasExited) Thread.Sleep(10);
@@ -223,7 +231,7 @@ namespace Drabenex.Tests
             var next = new string('n', 2400 * 1024);
             Local("a.js", done);
             Local(Path.Combine("sub", "b.js"), next);
-            using (var oss = new StubServer("oss_server.py", "--root \"" + Path.Combine(work, "oss") + "\""))
+            using (var oss = Oss())
             {
                 var web = new WebClient();
                 var uploadId = Initiate(web, oss.Port, "pre/c1/a.js");
@@ -246,7 +254,7 @@ namespace Drabenex.Tests
         {
             Local("ID1.xml", "course");
             Local(Path.Combine("ID1", "a.png"), "image");
-            using (var oss = new StubServer("oss_server.py", "--root \"" + Path.Combine(work, "oss") + "\""))
+            using (var oss = Oss())
             {
                 Assert.Equal("1", Run(oss.Port));
             }
