@@ -55,9 +55,9 @@ namespace ZAliyunTool
         private string securityToken = "";
 
         /// <summary>
-        /// 终端  "oss.aliyuncs.com"
+        /// 终端  "http://oss.aliyuncs.com"
         /// </summary>
-        private string Endpoint = "oss.aliyuncs.com";
+        private string Endpoint = "http://oss.aliyuncs.com";
 
         /// <summary>
         /// 帐户名称

@@ -274,10 +274,31 @@ namespace Drabenex.Tests
                 var inputs = form.Controls.Cast<Control>().Where(c => c is TextBox || c is Button).ToList();
                 Assert.Equal(4, inputs.Count);
                 Assert.All(inputs, c => Assert.True(form.ClientRectangle.Contains(c.Bounds), c.Name));
-                form.Controls["textBox2"].Text = work;
-                ((Button)form.Controls["button1"]).PerformClick();
-                Assert.Equal(work + "\\", typeof(FormServerFilterFiles2).GetField("FilePath", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form));
+                Local("a.txt", "manual");
+                form.Controls["textBox2"].Text = Path.Combine(work, "local");
+                form.Controls["textBox1"].Text = "pre/manual";
+                using (var oss = Oss())
+                {
+                    var proxy = WebRequest.DefaultWebProxy;
+                    WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", oss.Port);
+                    try
+                    {
+                        ((Button)form.Controls["button1"]).PerformClick();
+                        var watch = Stopwatch.StartNew();
+                        while (!form.IsDisposed && watch.Elapsed.TotalSeconds < 60)
+                        {
+                            Application.DoEvents();
+                            Thread.Sleep(20);
+                        }
+                    }
+                    finally
+                    {
+                        WebRequest.DefaultWebProxy = proxy;
+                    }
+                }
             }
+            Assert.Equal("1", File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ZAliyunToolInfo.txt")));
+            Assert.Equal("manual", File.ReadAllText(Path.Combine(work, "oss", "example-bucket", Uri.EscapeDataString("pre/manual/a.txt"))));
         }
     }
 }
