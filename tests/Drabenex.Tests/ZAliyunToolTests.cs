@@ -29,9 +29,9 @@ namespace Drabenex.Tests
             return path;
         }
 
-        private string Remote(string key)
+        private string Remote(string key, string bucket = "bk")
         {
-            var path = Path.Combine(work, "oss", "bk", Uri.EscapeDataString(key));
+            var path = Path.Combine(work, "oss", bucket, Uri.EscapeDataString(key));
             return File.Exists(path) ? File.ReadAllText(path) : null;
         }
 
@@ -268,6 +268,8 @@ namespace Drabenex.Tests
             var skin = Path.Combine(new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Parent.FullName, "skin");
             Directory.CreateDirectory(skin);
             File.Copy(Path.Combine(StubServer.RepoRoot, "skin", "default.ini"), Path.Combine(skin, "default.ini"), true);
+            var status = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ZAliyunToolInfo.txt");
+            File.Delete(status);
             using (var form = new FormServerFilterFiles2(new string[0]))
             {
                 form.Show();
@@ -297,8 +299,8 @@ namespace Drabenex.Tests
                     }
                 }
             }
-            Assert.Equal("1", File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ZAliyunToolInfo.txt")));
-            Assert.Equal("manual", File.ReadAllText(Path.Combine(work, "oss", "example-bucket", Uri.EscapeDataString("pre/manual/a.txt"))));
+            Assert.Equal("1", File.ReadAllText(status));
+            Assert.Equal("manual", Remote("pre/manual/a.txt", "example-bucket"));
         }
     }
 }
