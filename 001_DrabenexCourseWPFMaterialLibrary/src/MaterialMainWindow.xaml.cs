@@ -530,8 +530,8 @@ namespace Drabenex.Course.WPF.MaterialLibrary
                         try
                         {
                             // Each subfolder becomes a category whose Code and Path are the full
-                            // folder path. The local control is loaded by that path. Any IO error
-                            // stops the rest of this group without an error message.
+                            // folder path. The local control is loaded by that path. A folder
+                            // whose files cannot be read skips only itself.
                             List<string> localtypeList = Directory.EnumerateDirectories(fileinfo.DirectoryName + resourcepath).ToList<string>();
                             AppUtil.ApImageLocalResourceBasePath = fileinfo.DirectoryName + resourcepath;
                             AppUtil.AppImageLocalDesc = resourceinirdr.IniReadValue(fileinfo.Name, "Des");
@@ -549,12 +549,16 @@ namespace Drabenex.Course.WPF.MaterialLibrary
                                 meterialTypeItem.MeterialImageTypeInfo = meterialImageTypeInfo;
                                 meterialTypeItem.InitValue();
                                 splocalJintaiSucai.Children.Add(meterialTypeItem);
-                                List<string> filelist = Directory.EnumerateFiles(item).ToList<string>();
-                                if (AppUtil.ApImageChooseType == "1" || AppUtil.ApImageChooseType == "2")
+                                try
                                 {
-                                    filelist.RemoveAll(k => k.ToLower().EndsWith("gif"));
+                                    List<string> filelist = Directory.EnumerateFiles(item).ToList<string>();
+                                    if (AppUtil.ApImageChooseType == "1" || AppUtil.ApImageChooseType == "2")
+                                    {
+                                        filelist.RemoveAll(k => k.ToLower().EndsWith("gif"));
+                                    }
+                                    AppUtil.LocalFiles.AddRange(filelist);
                                 }
-                                AppUtil.LocalFiles.AddRange(filelist);
+                                catch { }
                             }
                         }
                         catch { }
@@ -577,7 +581,7 @@ namespace Drabenex.Course.WPF.MaterialLibrary
                 foreach (string item in localtypeList)
                 {
                     // Here each folder has its own try, so one unreadable folder skips only
-                    // itself, unlike the resource group above.
+                    // itself, as in the resource group above.
                     try
                     {
                         DirectoryInfo directoryinfo = new DirectoryInfo(item);
@@ -924,11 +928,12 @@ namespace Drabenex.Course.WPF.MaterialLibrary
             {
                 try
                 {
-                    // The offsets are taken from the size before restoring. On a maximized
-                    // 1920×1080 size this gives left (1920-1000)/2 = 460 and top (1080-727)/2 =
-                    // 176.5, which centres the restored window.
-                    double leftwidth = (Application.Current.MainWindow.Width - 1000) / 2;
-                    double topwidth = (Application.Current.MainWindow.Height - 727) / 2;
+                    // The offsets are taken from the screen, which the maximized window fills
+                    // (Width and Height keep the restore size). On a 1920×1080 screen this gives
+                    // left (1920-1000)/2 = 460 and top (1080-727)/2 = 176.5, which centres the
+                    // restored window.
+                    double leftwidth = (SystemParameters.PrimaryScreenWidth - 1000) / 2;
+                    double topwidth = (SystemParameters.PrimaryScreenHeight - 727) / 2;
                     Application.Current.MainWindow.WindowState = System.Windows.WindowState.Normal;
                     Application.Current.MainWindow.Width = 1000;
                     Application.Current.MainWindow.Height = 727;
@@ -948,8 +953,9 @@ namespace Drabenex.Course.WPF.MaterialLibrary
                 bdMax.Visibility = Visibility.Hidden;
                
             }
-            AppUtil.AppWidth =Application.Current.MainWindow.Width;
-            AppUtil.AppHeight = Application.Current.MainWindow.Height;
+            bool maximized = Application.Current.MainWindow.WindowState == WindowState.Maximized;
+            AppUtil.AppWidth = maximized ? SystemParameters.PrimaryScreenWidth : Application.Current.MainWindow.Width;
+            AppUtil.AppHeight = maximized ? SystemParameters.PrimaryScreenHeight : Application.Current.MainWindow.Height;
             imageWebControl.SetWpWidth();
             imageLocalControl.SetWpWidth();
         }

@@ -41,6 +41,14 @@ namespace Drabenex.Course.WPF.MaterialLibrary
         /// 当前列表的每页个数：由窗口大小算出，滚动追加沿用
         /// </summary>
         private string listPageSize = "30";
+        /// <summary>
+        /// 当前列表打开时带的标签：滚动追加沿用
+        /// </summary>
+        private string listSearchTip = "";
+        /// <summary>
+        /// 当前列表的编号：每个新列表加一，旧列表的请求返回时不再加入
+        /// </summary>
+        private int listVersion = 0;
         private List<MeterialImageItem> MeterialImageItemList = new List<MeterialImageItem>();
 
         /// <summary>
@@ -435,6 +443,8 @@ namespace Drabenex.Course.WPF.MaterialLibrary
                 rowNum = System.Convert.ToInt32(AppUtil.AppHeight - 40) / 172 + 1;
                 pageSize = (columnNum * rowNum).ToString();
                 listPageSize = pageSize;
+                listSearchTip = isGoPage ? this.SearchTip : "";
+                listVersion++;
             }
             else
             {
@@ -450,21 +460,24 @@ namespace Drabenex.Course.WPF.MaterialLibrary
             {
                 url += "&notgif=true";
             }
-            // The tag filter (SearchTip) is sent only for requests that come through GotoPage. It
-            // is reset afterwards, so scroll-appended pages of a tag search do not carry the tag.
-            if (isGoPage)
+            // The tag filter (SearchTip) is taken by lists that are opened through GotoPage, and
+            // scroll-appended pages of such a list carry the same tag.
+            if (!string.IsNullOrEmpty(listSearchTip))
             {
-                if (!string.IsNullOrEmpty(this.SearchTip))
-                {
-                    url = url + "&tip=" + Uri.EscapeDataString(this.SearchTip);
-                }
+                url = url + "&tip=" + Uri.EscapeDataString(listSearchTip);
             }
             isGoPage = false;
             // 是否排序
             url = url + "&sort=" + SortString;
             WebClient webclient = AppUtil.CreateWebClient();
+            int version = listVersion;
             webclient.OpenReadCompleted += (_, __) =>
             {
+                // A response for a list that a newer search has replaced is dropped.
+                if (version != listVersion)
+                {
+                    return;
+                }
                 var json = string.Empty;
                 if (__.Error == null)
                 {
@@ -509,11 +522,13 @@ namespace Drabenex.Course.WPF.MaterialLibrary
                                 // The id-to-Guid map may have gained entries in
                                 // ConvertToMaterialInfo, so it is saved once per page.
                                 AppUtil.SaveGuidDic();
-                                // Whenever a page loads, the first item in the whole list is
-                                // selected so the right-hand preview is never blank. On appended
-                                // pages this first item is usually already selected, so the call
-                                // returns early.
-                                meterialImageItem_MouseLeftButtonDown(MeterialImageItemList[0], null);
+                                // When a new list loads, its first item is selected so the
+                                // right-hand preview is never blank. Appended pages keep the
+                                // item the user selected.
+                                if (!MeterialImageItemList.Contains(CurrentMeterialImageItem))
+                                {
+                                    meterialImageItem_MouseLeftButtonDown(MeterialImageItemList[0], null);
+                                }
                             }
                             else
                             {
@@ -579,8 +594,6 @@ namespace Drabenex.Course.WPF.MaterialLibrary
                     this.runOrgName2.Text = meterialImageItem.MaterialInfo.Gongyingshang;
                 }
                 this.spTip.Children.Clear();
-                // When the item has tags, tbName is not updated. It keeps the previous item's
-                // name, or stays empty.
                 if (!string.IsNullOrEmpty(meterialImageItem.MaterialInfo.Biaoqian))
                 {
                     //标签列表
@@ -607,19 +620,17 @@ namespace Drabenex.Course.WPF.MaterialLibrary
 
                     }
                 }
+                // Names longer than 20 characters are cut short, and the full name is shown in
+                // the tooltip instead.
+                if (meterialImageItem.MaterialInfo.Name.Length > 20)
+                {
+                    tbName.Text = meterialImageItem.MaterialInfo.Name.Substring(0, 20);
+                    tbName.ToolTip = meterialImageItem.MaterialInfo.Name;
+                }
                 else
                 {
-                    // Names longer than 20 characters are cut short, and the full name is shown in
-                    // the tooltip instead.
-                    if (meterialImageItem.MaterialInfo.Name.Length > 20)
-                    {
-                        tbName.Text = meterialImageItem.MaterialInfo.Name.Substring(0, 20);
-                        tbName.ToolTip = meterialImageItem.MaterialInfo.Name;
-                    }
-                    else
-                    {
-                        tbName.Text = meterialImageItem.MaterialInfo.Name;
-                    }
+                    tbName.Text = meterialImageItem.MaterialInfo.Name;
+                    tbName.ToolTip = null;
                 }
                 // Price is parsed with the current culture. Text that is not a number throws here,
                 // and the rest of the preview is not updated.
@@ -731,7 +742,7 @@ namespace Drabenex.Course.WPF.MaterialLibrary
             JObject imageUrlObject = null;
 
             // A null argument means the item currently selected in the list. If nothing is
-            // selected either, the method does nothing and isdownloading stays true.
+            // selected either, the method does nothing and clears isdownloading.
             MeterialImageItem DownloadMeterialImageItem = null;
             if (meterialImageItem != null)
             {
@@ -853,6 +864,10 @@ namespace Drabenex.Course.WPF.MaterialLibrary
                 BusyIndicator2.SetProgressTitle("正在下载：" + DownloadMeterialImageItem.MaterialInfo.Name);
                 BusyIndicator2.SetProgressPercentage(0);
                 popup.IsOpen = true;
+            }
+            else
+            {
+                isdownloading = false;
             }
         }
 

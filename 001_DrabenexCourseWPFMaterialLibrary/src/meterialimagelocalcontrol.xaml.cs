@@ -460,12 +460,13 @@ namespace Drabenex.Course.WPF.MaterialLibrary
                 
             }
 
-            // A folder filter keeps only the paths that start with the folder's path string.
+            // A folder filter keeps only the paths under the folder, so a sibling folder whose
+            // name starts with this one's does not match.
             if (!string.IsNullOrEmpty(forderPath))
             {
                 list = list.FindAll(delegate(string itx)
                                         {
-                                            return itx.StartsWith(forderPath);
+                                            return itx.StartsWith(forderPath.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar);
                                         });
             }
 
@@ -526,12 +527,15 @@ namespace Drabenex.Course.WPF.MaterialLibrary
 
 
               
-                // Selecting the first tile fills the preview panel. After a scroll append, this
-                // selects the list's first tile unless it is already current.
+                // Selecting the first tile of a new list fills the preview panel. A scroll append
+                // keeps the tile the user selected.
                 if (MeterialLocalImageItemList.Count > 0)
                 {
                     tipImage.Visibility = Visibility.Hidden;
-                    MeterialLocalImageItem_MouseLeftButtonDown(MeterialLocalImageItemList[0], null);
+                    if (!MeterialLocalImageItemList.Contains(CurrentMeterialLocalImageItem))
+                    {
+                        MeterialLocalImageItem_MouseLeftButtonDown(MeterialLocalImageItemList[0], null);
+                    }
                 }
                 else
                 {
@@ -587,6 +591,7 @@ namespace Drabenex.Course.WPF.MaterialLibrary
                 else
                 {
                     tbName.Text = meterialLocalImageItem.MaterialInfo.Name;
+                    tbName.ToolTip = null;
                 }
                 // Default text. It is replaced for the common-material folder, or for a folder
                 // outside ApplocalImagePath.

@@ -314,10 +314,10 @@ namespace Drabenex.Course.WPF.CourseLibrary
             {
                 try
                 {
-                    // The offsets are worked out from the size before Width and Height are reset
-                    // below, so they must be read first.
-                    double left = (System.Windows.Application.Current.MainWindow.Width - 1000) / 2;
-                    double top = (System.Windows.Application.Current.MainWindow.Height - 727) / 2;
+                    // The offsets are worked out from the screen, which the maximized window
+                    // fills; its Width and Height keep the restore size.
+                    double left = (SystemParameters.PrimaryScreenWidth - 1000) / 2;
+                    double top = (SystemParameters.PrimaryScreenHeight - 727) / 2;
                     System.Windows.Application.Current.MainWindow.WindowState = WindowState.Normal;
                     System.Windows.Application.Current.MainWindow.Width = 1000;
                     System.Windows.Application.Current.MainWindow.Height = 727;
@@ -336,8 +336,9 @@ namespace Drabenex.Course.WPF.CourseLibrary
             }
 
             // Records the new size and re-lays out the item list under both branches.
-            AppUtil.AppWidth = System.Windows.Application.Current.MainWindow.Width;
-            AppUtil.AppHeight = System.Windows.Application.Current.MainWindow.Height;
+            bool maximized = System.Windows.Application.Current.MainWindow.WindowState == WindowState.Maximized;
+            AppUtil.AppWidth = maximized ? SystemParameters.PrimaryScreenWidth : System.Windows.Application.Current.MainWindow.Width;
+            AppUtil.AppHeight = maximized ? SystemParameters.PrimaryScreenHeight : System.Windows.Application.Current.MainWindow.Height;
             imageWebControl.SetWpWidth();
         }
         private void Close_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
