@@ -144,7 +144,7 @@ namespace Drabenex.Course.WPF.MaterialLibrary
             {
                 if (1 == this.pageControl.PageIndex)
                     return;
-                GotoPage(1);
+                GotoPage(0);
             }
             else
             {
@@ -489,9 +489,9 @@ namespace Drabenex.Course.WPF.MaterialLibrary
                             var content = reader.ReadToEnd();
                             jObj = (JObject)(JsonConvert.DeserializeObject(content));
                         }
-                        // Any non-200 status, or any malformed or missing field, leaves the list
-                        // unchanged and the progress bar visible, because the catch swallows the
-                        // error. isLoading is still cleared below.
+                        // Any non-200 status leaves the list unchanged and the progress bar
+                        // visible. A malformed or missing field hides the bar and tells the user.
+                        // isLoading is still cleared below.
                         if (jObj["status"].ToString() == "200")
                         {
                             this.psbar.Visibility = System.Windows.Visibility.Hidden;
@@ -499,8 +499,7 @@ namespace Drabenex.Course.WPF.MaterialLibrary
                             //设置翻页控件
                             pageControl.SetPageButtonState(System.Convert.ToInt32(jObj["data"]["result"]["number"].ToString()), System.Convert.ToInt32(jObj["data"]["result"]["totalPages"].ToString()));
                             // Success is judged by the total count text, not by the length of
-                            // content. If the total is non-zero but this page is empty, indexing
-                            // the first item throws, and the empty catch swallows it.
+                            // content.
                             if (this.tbSearchCount.Text != "0")
                             {
                                 this.tipImage.Visibility = System.Windows.Visibility.Hidden;
@@ -541,6 +540,8 @@ namespace Drabenex.Course.WPF.MaterialLibrary
                     }
                     catch (Exception)
                     {
+                        this.psbar.Visibility = System.Windows.Visibility.Hidden;
+                        MessageBox.Show("连接服务器失败，请稍后再试", "系统提示");
                     }
                 }
                 else
@@ -731,9 +732,8 @@ namespace Drabenex.Course.WPF.MaterialLibrary
         /// <param name="meterialImageItem"></param>
         public void DownloadImageAsync(MeterialImageItem meterialImageItem, RoutedEventHandler reh)
         {
-            // Only one download runs at a time. Every early exit and the error callback must clear
-            // isdownloading, or later inserts are silently ignored. On success the flag is not
-            // cleared here, because the process is expected to exit through HideMe.
+            // Only one download runs at a time. Every early exit, the error callback and the
+            // success callback clear isdownloading, or later inserts are silently ignored.
             if (isdownloading)
             {
                 return;
@@ -785,16 +785,17 @@ namespace Drabenex.Course.WPF.MaterialLibrary
 
                 // The thumbnail and the usage report run synchronously on the UI thread, before
                 // the progress popup is shown. Only the full image is downloaded asynchronously.
+                bool smallSaved = false;
                 try
                 {
                     //先把小图片保存到本地
                     try
                     {
                         // A failed thumbnail download is ignored. The insert still goes ahead, and
-                        // the JSON handed on below points at a local thumbnail path that may not
-                        // exist.
+                        // the JSON handed on below keeps the server's thumbnail address.
                         WebClient webclient = AppUtil.CreateWebClient();
                         webclient.DownloadFile(DownloadMeterialImageItem.MaterialInfo.SuoluetuUrl, localSmallPath);
+                        smallSaved = true;
                     }
                     catch (Exception)
                     {
@@ -849,9 +850,13 @@ namespace Drabenex.Course.WPF.MaterialLibrary
                         // smallUrl and url now hold local file paths, so reusing this item
                         // afterwards sees local paths rather than the server ones.
                         imageUrlObject = DownloadMeterialImageItem.MaterialInfo.JsonEntity;
-                        imageUrlObject["smallUrl"] = localSmallPath;
+                        if (smallSaved)
+                        {
+                            imageUrlObject["smallUrl"] = localSmallPath;
+                        }
                         imageUrlObject["url"] = localEntityPath;
                         popup.IsOpen = false;
+                        isdownloading = false;
                         if (reh != null)
                         {
                             reh(imageUrlObject, null);

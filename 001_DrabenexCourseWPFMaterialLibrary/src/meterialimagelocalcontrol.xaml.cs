@@ -156,7 +156,7 @@ namespace Drabenex.Course.WPF.MaterialLibrary
                 // One wheel notch is a Delta of 120, and scrolling down gives a negative Delta.
                 // Example: PageIndex 3 and Delta -120 give i = 3 - 1 + 1 = 3.
                 int i = pageControl.PageIndex - 1 - (e.Delta / 120);
-                // Past the end jumps to PageCount - 1 and below zero jumps to 1. No load is made
+                // Past the end jumps to PageCount - 1 and below zero jumps to 0. No load is made
                 // when PageIndex already matches the target.
                 if (i >= pageControl.PageCount)
                 {
@@ -168,7 +168,7 @@ namespace Drabenex.Course.WPF.MaterialLibrary
                 {
                     if (1 == pageControl.PageIndex)
                         return;
-                    GotoPage(1);
+                    GotoPage(0);
                 }
                 else
                 {

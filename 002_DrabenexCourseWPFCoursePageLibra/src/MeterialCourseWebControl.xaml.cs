@@ -64,6 +64,11 @@ namespace Drabenex.Course.WPF.CoursePageLibrary
         private string listPageSize = "30";
 
         /// <summary>
+        ///     当前列表的编号：每个新列表加一，旧列表的请求返回时不再加入
+        /// </summary>
+        private int listVersion = 0;
+
+        /// <summary>
         ///     根据图片搜索
         /// </summary>
         public string PicId { get; set; }
@@ -160,7 +165,7 @@ namespace Drabenex.Course.WPF.CoursePageLibrary
                     classType = AppUtil.MaterialMainWindow.CurrentMeterialTypeItem.MeterialImageTypeInfo.Code;
                 }
 
-                this.InitWebListData("0", "30", classType, this.SearchText);
+                this.InitWebListData("0", "30", classType, this.SearchText, this.PicId);
                 this.isScroll = false;
             }
         }
@@ -200,7 +205,7 @@ namespace Drabenex.Course.WPF.CoursePageLibrary
                     return;
                 }
 
-                this.GotoPage(1);
+                this.GotoPage(0);
             }
             else
             {
@@ -585,6 +590,7 @@ namespace Drabenex.Course.WPF.CoursePageLibrary
 
                 pageSize = (num * heigyNum).ToString();
                 this.listPageSize = pageSize;
+                this.listVersion++;
                 this.pageNumberx = Convert.ToInt32(pageNumber);
             }
             else
@@ -613,9 +619,16 @@ namespace Drabenex.Course.WPF.CoursePageLibrary
             url = url + "&sort=" + this.SortString;
 
             WebClient client = AppUtil.CreateWebClient();
+            int version = this.listVersion;
 
             client.OpenReadCompleted += delegate(object o, OpenReadCompletedEventArgs e)
             {
+                // 已被新列表取代的请求不再加入
+                if (version != this.listVersion)
+                {
+                    return;
+                }
+
                 if (e.Error == null)
                 {
                     JObject json1 = null;
@@ -652,7 +665,11 @@ namespace Drabenex.Course.WPF.CoursePageLibrary
                                     this.MeteriaCourseItemList.Add(para);
                                 }
 
-                                this.MeteriaCourseItem_MouseLeftButtonDown(this.MeteriaCourseItemList[0], null);
+                                // A new list selects its first item; appended pages keep the user's selection.
+                                if (!this.MeteriaCourseItemList.Contains(this.CurrentMeteriaCourseItem))
+                                {
+                                    this.MeteriaCourseItem_MouseLeftButtonDown(this.MeteriaCourseItemList[0], null);
+                                }
                             }
                             else
                             {
@@ -662,6 +679,8 @@ namespace Drabenex.Course.WPF.CoursePageLibrary
                     }
                     catch (System.Exception)
                     {
+                        this.psbar.Visibility = Visibility.Collapsed;
+                        MessageBox.Show("连接服务器失败，请稍后再试", "系统提示");
                     }
                 }
 
@@ -844,11 +863,13 @@ namespace Drabenex.Course.WPF.CoursePageLibrary
                 string localEntityPath = AppUtil.AppoobCourseEntityFolderPath + DownloadMeteriaCourseItem.MaterialInfo.Id + DownloadMeteriaCourseItem.MaterialInfo.EntityFileType;
                 string localSmallPath = AppUtil.AppoobCourseSmallFolderPath + DownloadMeteriaCourseItem.MaterialInfo.Id + DownloadMeteriaCourseItem.MaterialInfo.SmallTFileype;
 
-                // 下载缩略图
+                // 下载缩略图；下载失败时记录保留服务端的缩略图地址
+                bool smallSaved = false;
                 try
                 {
                     WebClient myWebClient11 = AppUtil.CreateWebClient();
                     myWebClient11.DownloadFile(DownloadMeteriaCourseItem.MaterialInfo.SuoluetuUrl, localSmallPath);
+                    smallSaved = true;
                 }
                 catch (System.Exception)
                 {
@@ -901,7 +922,10 @@ namespace Drabenex.Course.WPF.CoursePageLibrary
                         json = DownloadMeteriaCourseItem.MaterialInfo.JsonEntity;
 
                         // 添加路径
-                        json["smallUrl"] = localSmallPath;
+                        if (smallSaved)
+                        {
+                            json["smallUrl"] = localSmallPath;
+                        }
                         json["url"] = localEntityPath;
 
                         JObject data = AppUtil.LocalJObjects.FirstOrDefault(k => k["id"].ToString() == json["id"].ToString());
@@ -927,6 +951,7 @@ namespace Drabenex.Course.WPF.CoursePageLibrary
                         }
 
                         popup.IsOpen = false;
+                        this.isdownloading = false;
                         if (reh != null)
                         {
                             reh(json, null);
@@ -938,6 +963,10 @@ namespace Drabenex.Course.WPF.CoursePageLibrary
                 BusyIndicator2.SetProgressTitle("正在下载：" + DownloadMeteriaCourseItem.MaterialInfo.Name);
                 BusyIndicator2.SetProgressPercentage(0);
                 popup.IsOpen = true;
+            }
+            else
+            {
+                this.isdownloading = false;
             }
         }
 
