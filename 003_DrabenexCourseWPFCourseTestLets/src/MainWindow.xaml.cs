@@ -75,7 +75,7 @@ namespace Drabenex.Course.WPF.CourseTestLets
         }
         private void tbJumpToPage_KeyUp(object sender, System.Windows.Input.KeyEventArgs e)
         {
-            // Enter passes the same checks as the click handler except the "0" test, then calls
+            // Enter passes the same checks as the click handler except the zero test, then calls
             // that handler with nulls, which it does not read.
             if (e.Key == Key.Return && !string.IsNullOrEmpty(tbJumpToPage.Text) && tbJumpToPage.Text != this.pageIndex.Text && int.Parse(tbJumpToPage.Text) <= int.Parse(pageCount.Text))
             {
@@ -84,8 +84,8 @@ namespace Drabenex.Course.WPF.CourseTestLets
         }
         private void imgJumpTo_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            // With 5 pages on page 2: 4 jumps, while 2, 0 and 7 do nothing.
-            if (!string.IsNullOrEmpty(tbJumpToPage.Text) && tbJumpToPage.Text != "0" && tbJumpToPage.Text != this.pageIndex.Text && int.Parse(tbJumpToPage.Text) <= int.Parse(pageCount.Text))
+            // With 5 pages on page 2: 4 jumps, while 2, 0, 00 and 7 do nothing.
+            if (!string.IsNullOrEmpty(tbJumpToPage.Text) && int.Parse(tbJumpToPage.Text) != 0 && tbJumpToPage.Text != this.pageIndex.Text && int.Parse(tbJumpToPage.Text) <= int.Parse(pageCount.Text))
             {
                 GoToMyMobileCoursespage(int.Parse(tbJumpToPage.Text));
             }

@@ -43,6 +43,10 @@ namespace Drabenex.Course.WPF.CourseTestLets
         /// 当前列表的每页个数：由窗口大小算出，滚动追加沿用
         /// </summary>
         private string listPageSize = "16";
+        /// <summary>
+        /// 当前列表的编号：每个新列表加一，旧列表的请求返回时不再加入
+        /// </summary>
+        private int listVersion = 0;
         public MeterialImageWebControl()
         {
             this.InitializeComponent();
@@ -350,6 +354,7 @@ namespace Drabenex.Course.WPF.CourseTestLets
                 }
                 pageSize = (i * j).ToString();
                 listPageSize = pageSize;
+                listVersion++;
             }
             else
             {
@@ -365,8 +370,14 @@ namespace Drabenex.Course.WPF.CourseTestLets
                 queryUrl += "&height=" + AppUtil.PageHeight;
             }
             var wc = AppUtil.CreateWebClient();
+            int version = listVersion;
             wc.OpenReadCompleted += (_, __) =>
             {
+                // 已被新列表取代的请求不再加入
+                if (version != listVersion)
+                {
+                    return;
+                }
                 string errorMsg = string.Empty;
                 if (__.Error == null)
                 {
@@ -398,7 +409,11 @@ namespace Drabenex.Course.WPF.CourseTestLets
                                     MeterialImageItemList.Add(meterialImageItem);
                                 }
                                 AppUtil.SaveGuidDic();
-                                meterialImageItem_MouseLeftButtonDown(MeterialImageItemList[0], null);
+                                // 新列表选中第一项，滚动追加保留用户的选择
+                                if (!MeterialImageItemList.Contains(CurrentMeterialImageItem))
+                                {
+                                    meterialImageItem_MouseLeftButtonDown(MeterialImageItemList[0], null);
+                                }
                                 tipImg.Visibility = Visibility.Collapsed;
                             }
                             else
@@ -407,7 +422,11 @@ namespace Drabenex.Course.WPF.CourseTestLets
                             }
                         }
                     }
-                    catch (Exception) { }
+                    catch (Exception)
+                    {
+                        psbar.Visibility = Visibility.Collapsed;
+                        MessageBox.Show("连接服务器失败，请稍后再试", "系统提示");
+                    }
                 }
                 isLoading = false;
             };
@@ -546,12 +565,15 @@ namespace Drabenex.Course.WPF.CourseTestLets
                 string localSmallPath = AppUtil.AppoobImageSmallFolderPath + DownloadMeterialImageItem.MaterialInfo.Id + DownloadMeterialImageItem.MaterialInfo.SmallTFileype;
 
 
+                // 缩略图下载失败时保留服务端的缩略图地址
+                bool smallSaved = false;
                 try
                 {
                     try
                     {
                         WebClient swb = AppUtil.CreateWebClient();
                         swb.DownloadFile(DownloadMeterialImageItem.MaterialInfo.SuoluetuUrl, localSmallPath);
+                        smallSaved = true;
                     }
                     catch (Exception) { }
                     WebClient wcUsed = AppUtil.CreateWebClient();
@@ -595,9 +617,13 @@ namespace Drabenex.Course.WPF.CourseTestLets
                     else
                     {
                         json = DownloadMeterialImageItem.MaterialInfo.JsonEntity;
-                        json["smallUrl"] = JToken.FromObject(localSmallPath);
+                        if (smallSaved)
+                        {
+                            json["smallUrl"] = JToken.FromObject(localSmallPath);
+                        }
                         json["url"] = JToken.FromObject(localEntityPath);
                         popup.IsOpen = false;
+                        isdownloading = false;
                         if (reh != null)
                         {
                             reh(json, null);
@@ -608,6 +634,10 @@ namespace Drabenex.Course.WPF.CourseTestLets
                 busyIndicator.SetProgressTitle("正在下载：" + DownloadMeterialImageItem.MaterialInfo.Name);
                 busyIndicator.SetProgressPercentage(0);
                 popup.IsOpen = true;
+            }
+            else
+            {
+                isdownloading = false;
             }
         }
         /// <summary>
