@@ -168,11 +168,19 @@ namespace Drabenex.Course.WPF.CourseLibrary
 
             System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(pic);
             g.DrawImage(image, 0, 0, 120, 120);
+            g.Dispose();
+            pic.Dispose();
 
+            // The bitmap source copies the pixels, so the GDI handle and the image are freed here.
             IntPtr hBitmap = image.GetHbitmap();
             imgQrCode.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero,
             System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+            DeleteObject(hBitmap);
+            image.Dispose();
         }
+
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
 
 
     }
