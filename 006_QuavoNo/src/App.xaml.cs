@@ -53,8 +53,13 @@ namespace QuavoNo
             if (Directory.Exists(AppUtil.CopyJsPath))
             {
                 // The temporary JS copy folder is removed first, before the helper processes are
-                // stopped.
-                Directory.Delete(AppUtil.CopyJsPath, true);
+                // stopped; a file still held there leaves it in place and the exit goes on.
+                try
+                {
+                    Directory.Delete(AppUtil.CopyJsPath, true);
+                }
+                catch (IOException) { }
+                catch (UnauthorizedAccessException) { }
             }
             //关闭使用的程序...应该没有.....但仍要判断
             ComHelper.KillProcess("CSM");
@@ -199,9 +204,8 @@ namespace QuavoNo
                 {
                     erritemp += "*******************************************打开*******************************************\r\n";
                 }
-                // "hh" gives a 12-hour clock, so morning and evening entries with the same time
-                // look identical.
-                erritemp = erritemp + "================" + DateTime.Now.ToString("hh_mm_ss") + "\r\n"
+                // Each entry carries its date and 24-hour time.
+                erritemp = erritemp + "================" + DateTime.Now.ToString("yyyy-MM-dd HH_mm_ss") + "\r\n"
                                  + step + "\r\n"
                                  + "================";
                 string dir = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + @"\" + dirname + @"\";
@@ -657,8 +661,9 @@ namespace QuavoNo
         private void LoadLocalAssembly(AssemblyPart assemblyPart, String assemblyFileName)
         {
             // Each library is read from a stream and loaded into the shared AssemblyPart. The
-            // using block closes the file once Load returns.
-            using (FileStream stream = File.Open(assemblyFileName, FileMode.Open))
+            // file is opened for reading only, so a read-only file or one another instance holds
+            // still loads; the using block closes it once Load returns.
+            using (FileStream stream = File.Open(assemblyFileName, FileMode.Open, FileAccess.Read, FileShare.Read))
             {
                 assemblyPart.Load(stream);
                 stream.Close();
