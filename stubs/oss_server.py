@@ -6,9 +6,10 @@ put, get and delete of objects, and multipart upload (initiate, upload part, com
 is one file ROOT/bucket/<key percent-encoded>, so a key keeps every '/' as sent (a//b differs from
 a/b); unfinished parts lie under ROOT/.uploads. With --access-id and --access-key
 every request's HMAC-SHA1 signature is checked (AccessDenied); with --token the
-x-oss-security-token header must match (InvalidSecurityToken).
+x-oss-security-token header must match (InvalidSecurityToken); with --deny PREFIX writes to keys
+under PREFIX are refused (AccessDenied), as a bucket policy would.
 
-  python3 stubs/oss_server.py --port 9100 --root /tmp/oss [--access-id ID --access-key KEY] [--token T]
+  python3 stubs/oss_server.py --port 9100 --root /tmp/oss [--access-id ID --access-key KEY] [--token T] [--deny PREFIX]
 """
 import argparse, base64, hashlib, hmac, os, shutil, uuid
 from http.server import ThreadingHTTPServer, BaseHTTPRequestHandler
@@ -49,6 +50,8 @@ class Handler(BaseHTTPRequestHandler):
             return self.error(403, "InvalidSecurityToken", "The security token is not valid.")
         parts = unquote(url.path).lstrip("/").split("/", 1)
         bucket, key = parts[0], (parts[1] if len(parts) > 1 else "")
+        if args.deny and self.command in ("PUT", "POST") and key.startswith(args.deny):
+            return self.error(403, "AccessDenied", "The bucket policy denies writes to this key.")
         if not bucket or bucket.startswith("."):
             return self.error(400, "InvalidArgument", "Bad bucket name.")
         bucket_dir = os.path.join(args.root, bucket)
@@ -130,6 +133,7 @@ if __name__ == "__main__":
     parser.add_argument("--access-id")
     parser.add_argument("--access-key", default="")
     parser.add_argument("--token")
+    parser.add_argument("--deny")
     args = parser.parse_args()
     server = ThreadingHTTPServer(("127.0.0.1", args.port), Handler)
     server.args = args

@@ -426,7 +426,9 @@ namespace ZAliyunTool
                 this.BucketName = argsArray[2];
                 this.AccessId = argsArray[3];
                 this.Key = argsArray[4];
-                this.Endpoint = "http://" + argsArray[5];
+                // The host is reached over HTTPS, as the security token and the files travel on
+                // it; a value that names its own scheme, such as http://127.0.0.1:9100, is kept.
+                this.Endpoint = argsArray[5].Contains("://") ? argsArray[5] : "https://" + argsArray[5];
 
                 this.ProxyHost = argsArray[6];
                 this.ProxyPort = argsArray[7];
@@ -470,7 +472,7 @@ namespace ZAliyunTool
 
                 XmlSerializer xmlSeri = new XmlSerializer(typeof(List<UploadedUploadPartFile>));
 
-                XmlReaderSettings readerSettings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Ignore, XmlResolver = null };
+                XmlReaderSettings readerSettings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Ignore, XmlResolver = null, CloseInput = true };
                 using (XmlReader xmlReader = XmlReader.Create(fsData, readerSettings))
                 {
                     this.UploadedUploadPartFiles = (List<UploadedUploadPartFile>)xmlSeri.Deserialize(xmlReader);
@@ -710,9 +712,10 @@ namespace ZAliyunTool
             {
                 reStartUploadTimer.Tick += rventHandler = ((_, __) =>
                 {
-                    // The window starts at the first tick and is cleared only after a successful
-                    // rebuild, so repeated failures share one 30 second window; exceeding it
-                    // writes status "4" and kills the process.
+                    // The window starts at the first tick and is cleared only once a file or part
+                    // is accepted again, so repeated failures, also of the same file after a
+                    // successful rebuild, share one 30 second window; exceeding it writes status
+                    // "4" and kills the process.
                     if (!RestartStartTime.HasValue)
                     {
                         RestartStartTime = DateTime.Now;
@@ -764,7 +767,6 @@ namespace ZAliyunTool
                             ReadNeedReuploadFiles();
                             RemoveServerFiles(client);
                             StartUploadFiles(client);
-                            RestartStartTime = null;
                         }
                         catch (Exception ex)
                         {
@@ -1038,6 +1040,7 @@ namespace ZAliyunTool
                         IsReStartUpload = true;
                         return;
                     }
+                    RestartStartTime = null;
                     StartUploadFiles(client);
                 }));
             }
@@ -1156,6 +1159,7 @@ namespace ZAliyunTool
                             //启动下一个文件上传
                             this.Invoke(new Action(() =>
                             {
+                                RestartStartTime = null;
                                 UploadedUploadPartFiles.Remove(UploadedUploadPartFile);
                                 if (ListNeedUploadFiles.Count > 0)
                                 {
@@ -1325,6 +1329,7 @@ namespace ZAliyunTool
             //处理多线程返回结果
             if (e.Error == null)
             {
+                RestartStartTime = null;
                 // Handles one finished part: progress is accepted ETags over total parts, e.g. 3
                 // of 4 gives 75, and the part's stream is closed before the completion check.
                 try

@@ -46,7 +46,7 @@ namespace Drabenex.Tests
         /// <summary>
         /// 启动上传工具，日志写在 work/KeLogs 下
         /// </summary>
-        private Process Start(int port, string key = "k1", string token = "")
+        private Process Start(int port, string key = "k1", string token = "", string scheme = "http://")
         {
             var app = Path.Combine(work, "app");
             Directory.CreateDirectory(app);
@@ -54,7 +54,7 @@ namespace Drabenex.Tests
                 File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file), Path.Combine(app, file));
             Directory.CreateDirectory(Path.Combine(work, "skin"));
             File.Copy(Path.Combine(StubServer.RepoRoot, "skin", "default.ini"), Path.Combine(work, "skin", "default.ini"));
-            var info = new ProcessStartInfo("mono", "ZAliyunTool.exe \"" + Path.Combine(work, "local") + "|pre/c1|bk|id1|" + key + "|127.0.0.1:" + port + "||||||" + token + "|NO1|ID1\"")
+            var info = new ProcessStartInfo("mono", "ZAliyunTool.exe \"" + Path.Combine(work, "local") + "|pre/c1|bk|id1|" + key + "|" + scheme + "127.0.0.1:" + port + "||||||" + token + "|NO1|ID1\"")
             {
                 WorkingDirectory = app,
                 UseShellExecute = false
@@ -166,6 +166,41 @@ namespace Drabenex.Tests
             using (var oss = Oss("--access-id id1 --access-key k1 --token good"))
             {
                 Assert.Equal(status, Run(oss.Port, key, token));
+            }
+            Assert.Null(Remote("pre/c1/a.txt"));
+        }
+
+        [Fact]
+        public void AHostWithoutSchemeIsReachedOverHttps()
+        {
+            Local("a.txt", "hello");
+            var listener = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var process = Start(((IPEndPoint)listener.LocalEndpoint).Port, token: "secret", scheme: "");
+            try
+            {
+                var accept = listener.AcceptTcpClientAsync();
+                Assert.True(accept.Wait(60000), "ZAliyunTool did not connect");
+                using (var client = accept.Result)
+                {
+                    // TLS 握手以 0x16 开头，明文 HTTP 以方法名开头
+                    Assert.Equal(0x16, client.GetStream().ReadByte());
+                }
+            }
+            finally
+            {
+                process.Kill();
+                listener.Stop();
+            }
+        }
+
+        [Fact]
+        public void AFileTheServerKeepsRefusingEndsWithStatus4()
+        {
+            Local("a.txt", "hello");
+            using (var oss = Oss("--deny pre/c1/a.txt"))
+            {
+                Assert.Equal("4", Run(oss.Port));
             }
             Assert.Null(Remote("pre/c1/a.txt"));
         }
