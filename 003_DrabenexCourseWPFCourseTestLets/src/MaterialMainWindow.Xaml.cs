@@ -190,8 +190,9 @@ namespace Drabenex.Course.WPF.CourseTestLets
             Application.Current.MainWindow.WindowState = WindowState.Minimized;
         }
         /// <summary>
-        /// Toggles between maximized and a centred 958×727 window. The offsets are taken before the
-        /// size changes, so a width of 1920 gives Left (1920 − 958) / 2 = 481. Errors while
+        /// Toggles between maximized and a centred 958×727 window. The offsets are taken from the
+        /// screen, which the maximized window fills, so a width of 1920 gives Left (1920 − 958) / 2
+        /// = 481. Errors while
         /// restoring are swallowed so the button swap below still happens.
         /// </summary>
         private void Max_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
@@ -200,8 +201,8 @@ namespace Drabenex.Course.WPF.CourseTestLets
             {
                 try
                 {
-                    double width = (Application.Current.MainWindow.Width - 958) / 2;
-                    double height = (Application.Current.MainWindow.Height - 727) / 2;
+                    double width = (SystemParameters.PrimaryScreenWidth - 958) / 2;
+                    double height = (SystemParameters.PrimaryScreenHeight - 727) / 2;
                     Application.Current.MainWindow.WindowState = WindowState.Normal;
                     Application.Current.MainWindow.Width = 958;
                     Application.Current.MainWindow.Height = 727;
@@ -222,8 +223,9 @@ namespace Drabenex.Course.WPF.CourseTestLets
             }
 
             // These are updated before SetWpWidth so the stored size matches the new window state.
-            AppUtil.AppWidth = Application.Current.MainWindow.Width;
-            AppUtil.AppHeight = Application.Current.MainWindow.Height;
+            bool maximized = Application.Current.MainWindow.WindowState == WindowState.Maximized;
+            AppUtil.AppWidth = maximized ? SystemParameters.PrimaryScreenWidth : Application.Current.MainWindow.Width;
+            AppUtil.AppHeight = maximized ? SystemParameters.PrimaryScreenHeight : Application.Current.MainWindow.Height;
 
 
             imageWebControl.SetWpWidth();
