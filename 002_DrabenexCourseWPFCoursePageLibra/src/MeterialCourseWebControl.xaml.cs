@@ -665,7 +665,7 @@ namespace Drabenex.Course.WPF.CoursePageLibrary
                                     this.MeteriaCourseItemList.Add(para);
                                 }
 
-                                // A new list selects its first item; appended pages keep the user's selection.
+                                // 新列表选中第一项，滚动追加保留用户的选择
                                 if (!this.MeteriaCourseItemList.Contains(this.CurrentMeteriaCourseItem))
                                 {
                                     this.MeteriaCourseItem_MouseLeftButtonDown(this.MeteriaCourseItemList[0], null);
