@@ -34,7 +34,7 @@ namespace ZAliyunTool
             this.textBox2 = new System.Windows.Forms.TextBox();
             this.textBox1 = new System.Windows.Forms.TextBox();
             this.panel1 = new System.Windows.Forms.Panel();
-            this.picProress = new System.Windows.Forms.Panel();
+            this.picProgress = new System.Windows.Forms.Panel();
             this.button1 = new System.Windows.Forms.Button();
             this.button2 = new System.Windows.Forms.Button();
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).BeginInit();
@@ -110,19 +110,19 @@ namespace ZAliyunTool
             // panel1
             // 
             this.panel1.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(228)))), ((int)(((byte)(228)))), ((int)(((byte)(228)))));
-            this.panel1.Controls.Add(this.picProress);
+            this.panel1.Controls.Add(this.picProgress);
             this.panel1.Location = new System.Drawing.Point(20, 50);
             this.panel1.Name = "panel1";
             this.panel1.Size = new System.Drawing.Size(380, 25);
             this.panel1.TabIndex = 14;
             // 
-            // picProress
+            // picProgress
             // 
-            this.picProress.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(53)))), ((int)(((byte)(151)))), ((int)(((byte)(212)))));
-            this.picProress.Location = new System.Drawing.Point(0, 0);
-            this.picProress.Name = "picProress";
-            this.picProress.Size = new System.Drawing.Size(0, 25);
-            this.picProress.TabIndex = 15;
+            this.picProgress.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(53)))), ((int)(((byte)(151)))), ((int)(((byte)(212)))));
+            this.picProgress.Location = new System.Drawing.Point(0, 0);
+            this.picProgress.Name = "picProgress";
+            this.picProgress.Size = new System.Drawing.Size(0, 25);
+            this.picProgress.TabIndex = 15;
             // 
             // FormServerFilterFiles2
             // 
@@ -159,7 +159,7 @@ namespace ZAliyunTool
         private System.Windows.Forms.TextBox textBox2;
         private System.Windows.Forms.TextBox textBox1;
         private System.Windows.Forms.Panel panel1;
-        private System.Windows.Forms.Panel picProress;
+        private System.Windows.Forms.Panel picProgress;
         private System.Windows.Forms.Button button1;
         private System.Windows.Forms.Button button2;
     }

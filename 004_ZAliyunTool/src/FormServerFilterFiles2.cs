@@ -16,6 +16,7 @@ using System.Windows.Forms;
 using System.Threading;
 using Aliyun.OSS;
 using System.ComponentModel;
+using System.Diagnostics;
 using Aliyun.OSS.Common;
 using System.Drawing;
 using System.Xml;
@@ -84,12 +85,12 @@ namespace ZAliyunTool
 
         /// <summary>
         /// Replacement text for CourseId in server keys and display names, applied by
-        /// InitUpodateFiles to files named after CourseId or sitting in a folder named after it.
+        /// InitUploadFiles to files named after CourseId or sitting in a folder named after it.
         /// </summary>
         private string CourseNo = "Course20141125014845";
 
         /// <summary>
-        /// Name stem InitUpodateFiles compares against a top-level file name without extension, or
+        /// Name stem InitUploadFiles compares against a top-level file name without extension, or
         /// against a subfolder name, to decide whether CourseId is swapped for CourseNo.
         /// </summary>
         private string CourseId = "ec654d7b-5371-460f-9d0a-629629f4ecdf";
@@ -181,7 +182,7 @@ namespace ZAliyunTool
         /// <summary>
         /// 初始化ServerFileNameKeyValues的次数
         /// </summary>
-        private int InitServerFilescout = 0;
+        private int InitServerFilesCount = 0;
 
         /// <summary>
         /// 需要重试的时间控件
@@ -210,9 +211,9 @@ namespace ZAliyunTool
         /// Tick handler attached to reStartUploadTimer; keeping it lets ReStartUpload attach the
         /// handler only on its first call, however often it runs.
         /// </summary>
-        private EventHandler rventHandler = null;
+        private EventHandler reStartUploadHandler = null;
         /// <summary>
-        /// Width in pixels of picProress at 100 percent; CallBack scales it by 400 / 100 = 4 pixels
+        /// Width in pixels of picProgress at 100 percent; CallBack scales it by 400 / 100 = 4 pixels
         /// per percent.
         /// </summary>
         private readonly int maxWidth = 400;//进度条最大宽度
@@ -245,14 +246,14 @@ namespace ZAliyunTool
             AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(CurrentDomain_UnhandledException);
 
             //处理UI线程异常
-            Application.ThreadException += new System.Threading.ThreadExceptionEventHandler(Application_ThreadException);
+            Application.ThreadException += new ThreadExceptionEventHandler(Application_ThreadException);
         }
         /// <summary>
         /// 处理UI线程异常
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void Application_ThreadException(object sender, System.Threading.ThreadExceptionEventArgs e)
+        private void Application_ThreadException(object sender, ThreadExceptionEventArgs e)
         {
 
             // The process is killed right after logging and writing status "2", so no close
@@ -260,9 +261,7 @@ namespace ZAliyunTool
             SaveErrorToLocal("Application_ThreadException_Message:" + e.Exception.Message + "\r\n" + "Application_ThreadException_StackTrace:" + e.Exception.StackTrace);
             SaveInfoZAliyunToolInfo("2");
 
-            System.Diagnostics.Process currentProcess = System.Diagnostics.Process.GetCurrentProcess();
-
-            currentProcess.Kill();
+            Process.GetCurrentProcess().Kill();
         }
         /// <summary>
         /// 处理非UI线程异常
@@ -275,9 +274,7 @@ namespace ZAliyunTool
             // status "2" is written and the process is killed.
             SaveErrorToLocal("CurrentDomain_UnhandledException");
             SaveInfoZAliyunToolInfo("2");
-            System.Diagnostics.Process currentProcess = System.Diagnostics.Process.GetCurrentProcess();
-
-            currentProcess.Kill();
+            Process.GetCurrentProcess().Kill();
         }
 
         #endregion 构造函数以及加载错误处理事件
@@ -387,8 +384,8 @@ namespace ZAliyunTool
         {
             DirectoryInfo basePath = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
             IniReader iniReader = new IniReader(basePath.Parent.FullName + @"\skin\default.ini");
-            string picProressColor = iniReader.IniReadValue("Main", "DefaultColor1");
-            this.picProress.BackColor = FormServerFilterFiles2.ToColor(picProressColor);
+            string progressColor = iniReader.IniReadValue("Main", "DefaultColor1");
+            this.picProgress.BackColor = FormServerFilterFiles2.ToColor(progressColor);
         }
         /// <summary>
         /// With arguments, the joined string is split on '|' into fourteen positions: local folder,
@@ -420,7 +417,7 @@ namespace ZAliyunTool
                 string[] argsArray = setValues.Split(new char[] { '|' });
 
                 // A trailing backslash is appended so that Replace(FilePath, "") in
-                // InitUpodateFiles leaves a relative path without a leading separator.
+                // InitUploadFiles leaves a relative path without a leading separator.
                 this.FilePath = argsArray[0] + @"\";
                 this.ServerFilePath = argsArray[1];
                 this.BucketName = argsArray[2];
@@ -443,7 +440,7 @@ namespace ZAliyunTool
 
                 // E.g. SLCourseFiles/demo/course_20141127/ splits into three non-empty segments
                 // and CourseCode becomes course_20141127.
-                System.Collections.Generic.List<string> serverDirNameArray = ServerFilePath.Split(new char[] { '/' }).Where(p => !string.IsNullOrEmpty(p)).ToList();
+                List<string> serverDirNameArray = ServerFilePath.Split(new char[] { '/' }).Where(p => !string.IsNullOrEmpty(p)).ToList();
                 this.CourseCode = serverDirNameArray[serverDirNameArray.Count - 1];
 
                 this.StartUpload();
@@ -579,12 +576,12 @@ namespace ZAliyunTool
                  BucketName, ServerFilePath, ex.StackTrace, ex.ErrorCode, ex.Message, ex.RequestId, ex.HostId));
 
 
-                // InitServerFilescout is only ever incremented, so at most three retries are spent
+                // InitServerFilesCount is only ever incremented, so at most three retries are spent
                 // over the form's lifetime, reconnects included, after which the error is
                 // rethrown.
-                if (InitServerFilescout < 3)
+                if (InitServerFilesCount < 3)
                 {
-                    InitServerFilescout++;
+                    InitServerFilesCount++;
                     this.InitServerFiles(client);
                 }
                 else
@@ -651,7 +648,7 @@ namespace ZAliyunTool
                     SaveErrorToLocal("InitServerFiles");
                     this.InitServerFiles(client);
                     SaveErrorToLocal("初始化需要上传的文件");
-                    this.InitUpodateFiles();
+                    this.InitUploadFiles();
                     SaveErrorToLocal("大文件断点续传记录");
                     this.InitUploadedUploadPartFiles();
                     SaveErrorToLocal("需要重新上传的文件");
@@ -675,16 +672,14 @@ namespace ZAliyunTool
                     if (ex is OssException && (ex as OssException).ErrorCode == "InvalidSecurityToken")
                     {
                         SaveInfoZAliyunToolInfo("5");
-                        System.Diagnostics.Process currentProcess = System.Diagnostics.Process.GetCurrentProcess();
-                        currentProcess.Kill();
+                        Process.GetCurrentProcess().Kill();
                         return;
                     }
 
                     if (ex is OssException && (ex as OssException).ErrorCode == "AccessDenied")
                     {
                         SaveInfoZAliyunToolInfo("6");
-                        System.Diagnostics.Process currentProcess = System.Diagnostics.Process.GetCurrentProcess();
-                        currentProcess.Kill();
+                        Process.GetCurrentProcess().Kill();
                         return;
                     }
 
@@ -708,9 +703,9 @@ namespace ZAliyunTool
             }
             SaveErrorToLocal("尝试重新连接1");
             int i = 1;
-            if (rventHandler == null)
+            if (reStartUploadHandler == null)
             {
-                reStartUploadTimer.Tick += rventHandler = ((_, __) =>
+                reStartUploadTimer.Tick += reStartUploadHandler = ((_, __) =>
                 {
                     // The window starts at the first tick and is cleared only once a file or part
                     // is accepted again, so repeated failures, also of the same file after a
@@ -726,8 +721,7 @@ namespace ZAliyunTool
                     if (during.TotalSeconds > waitingDuring)
                     {
                         SaveInfoZAliyunToolInfo("4");
-                        System.Diagnostics.Process currentProcess = System.Diagnostics.Process.GetCurrentProcess();
-                        currentProcess.Kill();
+                        Process.GetCurrentProcess().Kill();
                         return;
                     }
 
@@ -760,10 +754,10 @@ namespace ZAliyunTool
                             conf.ConnectionTimeout = -1;
                             client = new OssClient(new Uri(Endpoint), AccessId, Key, securityToken, conf);
                             InitServerFiles(client);
-                            // InitUpodateFiles and ReadNeedReuploadFiles return early when their
+                            // InitUploadFiles and ReadNeedReuploadFiles return early when their
                             // lists are already filled, so the remaining queue is resumed rather
                             // than rescanned, while the remote listing is fetched again.
-                            InitUpodateFiles();
+                            InitUploadFiles();
                             ReadNeedReuploadFiles();
                             RemoveServerFiles(client);
                             StartUploadFiles(client);
@@ -826,7 +820,7 @@ namespace ZAliyunTool
         /// give ServerFilePath/img/a.png. A non-empty queue is returned unchanged so a reconnect
         /// keeps its place.
         /// </summary>
-        private void InitUpodateFiles()
+        private void InitUploadFiles()
         {
             if (ListNeedUploadFiles.Count > 0)
                 return;
@@ -854,22 +848,22 @@ namespace ZAliyunTool
                 string serverFileName = ServerFilePath + "/" + fileName.Replace(FilePath, "").Replace("\\", "/").TrimStart('/');
                 // Display name is the file name with its extension text removed; Replace removes
                 // every occurrence, so a.png.png becomes a.
-                string pureneesServerFileName = fileInfo.Name.Replace(fileInfo.Extension, "");
+                string purenessServerFileName = fileInfo.Name.Replace(fileInfo.Extension, "");
 
                 // A top-level file whose name without extension equals CourseId, e.g.
                 // CourseId.xml, is keyed and shown with CourseNo in place of CourseId.
                 if (fileInfo.Name.Replace(fileInfo.Extension, "") == this.CourseId)
                 {
                     serverFileName = serverFileName.Replace(CourseId, CourseNo);
-                    pureneesServerFileName = pureneesServerFileName.Replace(CourseId, CourseNo);
+                    purenessServerFileName = purenessServerFileName.Replace(CourseId, CourseNo);
                 }
 
                 if (ServerFileNameKeyValues.Keys.Contains(fileInfo.Name))
                 {
-                    pureneesServerFileName = ServerFileNameKeyValues[fileInfo.Name];
+                    purenessServerFileName = ServerFileNameKeyValues[fileInfo.Name];
                 }
 
-                ListNeedUploadFiles.Add(new UploadFileInfo { ServerFileName = serverFileName, PurenessServerFileName = pureneesServerFileName, FileInfo = fileInfo });
+                ListNeedUploadFiles.Add(new UploadFileInfo { ServerFileName = serverFileName, PurenessServerFileName = purenessServerFileName, FileInfo = fileInfo });
             }
 
             foreach (var dirName in dirNameArray)
@@ -888,7 +882,7 @@ namespace ZAliyunTool
                     }
 
                     string serverFileName = ServerFilePath + "/" + fileName.Replace(FilePath, "").Replace("\\", "/").TrimStart('/');
-                    string pureneesServerFileName = fileInfo.Name.Replace(fileInfo.Extension, "");
+                    string purenessServerFileName = fileInfo.Name.Replace(fileInfo.Extension, "");
 
                     // In subfolders the test is on the folder name, so every file in a folder
                     // named after CourseId gets CourseNo wherever CourseId appears in its key or
@@ -896,15 +890,15 @@ namespace ZAliyunTool
                     if (directoryInfo.Name.Replace(fileInfo.Extension, "") == this.CourseId)
                     {
                         serverFileName = serverFileName.Replace(CourseId, CourseNo);
-                        pureneesServerFileName = pureneesServerFileName.Replace(CourseId, CourseNo);
+                        purenessServerFileName = purenessServerFileName.Replace(CourseId, CourseNo);
                     }
 
                     if (ServerFileNameKeyValues.Keys.Contains(fileInfo.Name))
                     {
-                        pureneesServerFileName = ServerFileNameKeyValues[fileInfo.Name];
+                        purenessServerFileName = ServerFileNameKeyValues[fileInfo.Name];
                     }
 
-                    ListNeedUploadFiles.Add(new UploadFileInfo { ServerFileName = serverFileName, PurenessServerFileName = pureneesServerFileName, FileInfo = fileInfo });
+                    ListNeedUploadFiles.Add(new UploadFileInfo { ServerFileName = serverFileName, PurenessServerFileName = purenessServerFileName, FileInfo = fileInfo });
                 }
             }
         }
@@ -995,7 +989,7 @@ namespace ZAliyunTool
             }
             catch (Exception ex)
             {
-                SaveErrorToLocal(string.Format("上传失败") + ex.Message + "\r\n" + ex.StackTrace);
+                SaveErrorToLocal("上传失败" + ex.Message + "\r\n" + ex.StackTrace);
                 ReStartUpload();
                 IsReStartUpload = true;
             }
@@ -1013,7 +1007,7 @@ namespace ZAliyunTool
             try
             {
                 client.EndPutObject(ar);
-                SaveErrorToLocal(string.Format("完成上传"));
+                SaveErrorToLocal("完成上传");
 
                 if (ListNeedUploadFiles.Count > 0)
                 {
@@ -1022,7 +1016,7 @@ namespace ZAliyunTool
             }
             catch (Exception ex)
             {
-                SaveErrorToLocal(string.Format("上传失败") + ex.Message + "\r\n" + ex.StackTrace);
+                SaveErrorToLocal("上传失败" + ex.Message + "\r\n" + ex.StackTrace);
                 failed = true;
             }
             finally
@@ -1049,7 +1043,7 @@ namespace ZAliyunTool
         /// Multipart upload with resume. A stored record for the key supplies the upload id and
         /// accepted ETags; otherwise a new multipart upload is initiated and recorded. Parts are
         /// PartSize KB: 314 * 1024 = 321536 bytes, so a 1,000,000 byte file gives 3 full parts plus
-        /// a 35,392 byte remainder, Cout = 4.
+        /// a 35,392 byte remainder, partCount = 4.
         /// </summary>
         private void UploadFileWithParts(OssClient client, UploadFileInfo fileInfo)
         {
@@ -1082,46 +1076,46 @@ namespace ZAliyunTool
             string serverFileName = fileInfo.ServerFileName;
             var localFileInfo = fileInfo.FileInfo;
             //获取断点续传记录
-            var UploadedUploadPartFile = GetUploadedUploadPartFileInfo(serverFileName);
+            var uploadedUploadPartFile = GetUploadedUploadPartFileInfo(serverFileName);
 
             string uploadId = "";
 
             int i = 0;
             try
             {
-                if (UploadedUploadPartFile == null)
+                if (uploadedUploadPartFile == null)
                 {
 
                     var inireqRequest = new InitiateMultipartUploadRequest(BucketName, serverFileName, metaData);
                     var inireqResult = client.InitiateMultipartUpload(inireqRequest);
 
-                    UploadedUploadPartFile = new UploadedUploadPartFile();
-                    UploadedUploadPartFile.UploadId = inireqResult.UploadId;
-                    UploadedUploadPartFile.ServerFileName = serverFileName;
+                    uploadedUploadPartFile = new UploadedUploadPartFile();
+                    uploadedUploadPartFile.UploadId = inireqResult.UploadId;
+                    uploadedUploadPartFile.ServerFileName = serverFileName;
                 }
 
-                uploadId = UploadedUploadPartFile.UploadId;
+                uploadId = uploadedUploadPartFile.UploadId;
 
-                if (!UploadedUploadPartFiles.Contains(UploadedUploadPartFile))
+                if (!UploadedUploadPartFiles.Contains(uploadedUploadPartFile))
                 {
-                    UploadedUploadPartFiles.Add(UploadedUploadPartFile);
+                    UploadedUploadPartFiles.Add(uploadedUploadPartFile);
                 }
 
                 int PartNeedSize = 1024 * PartSize;
 
-                int Cout = (int)(localFileInfo.Length / PartNeedSize);
+                int partCount = (int)(localFileInfo.Length / PartNeedSize);
 
                 //剩余一部分
                 if (localFileInfo.Length % PartNeedSize != 0)
                 {
-                    Cout++;
+                    partCount++;
                 }
 
                 var comReq = new CompleteMultipartUploadRequest(BucketName, serverFileName, uploadId);
 
                 // The resume point is the count of accepted ETags, e.g. 2 of 4 means the loop
                 // sends indexes 2 and 3, which go out as part numbers 3 and 4.
-                UploadedUploadPartFile.PartNumber = UploadedUploadPartFile.PartETags.Count;
+                uploadedUploadPartFile.PartNumber = uploadedUploadPartFile.PartETags.Count;
                 Dictionary<BackgroundWorker, object[]> dicBackgroundWorker = new Dictionary<BackgroundWorker, object[]>();
                 bool isSplitPart = false;
 
@@ -1130,7 +1124,7 @@ namespace ZAliyunTool
                 // directly. If that fails, the record is dropped, a fresh multipart upload with a
                 // new upload id is recorded, and isSplitPart makes the part loop run against the
                 // new id.
-                if (UploadedUploadPartFile.PartNumber == Cout)
+                if (uploadedUploadPartFile.PartNumber == partCount)
                 {
                     SaveErrorToLocal("在某种情况下会发生数量和总数一样的情况，需要直接合并，在合并出错的情况下，执行重新上传操作");
                     try
@@ -1138,7 +1132,7 @@ namespace ZAliyunTool
                         comReq.PartETags.Clear();
                         // ETags are sorted by part number because OSS completion takes parts in
                         // ascending order, and workers can record them out of order.
-                        foreach (var eTag in UploadedUploadPartFile.PartETags.OrderBy(ob => ob.PartNumber))
+                        foreach (var eTag in uploadedUploadPartFile.PartETags.OrderBy(ob => ob.PartNumber))
                         {
                             PartETag tag = new PartETag(eTag.PartNumber, eTag.ETag);
                             comReq.PartETags.Add(tag);
@@ -1160,7 +1154,7 @@ namespace ZAliyunTool
                             this.Invoke(new Action(() =>
                             {
                                 RestartStartTime = null;
-                                UploadedUploadPartFiles.Remove(UploadedUploadPartFile);
+                                UploadedUploadPartFiles.Remove(uploadedUploadPartFile);
                                 if (ListNeedUploadFiles.Count > 0)
                                 {
                                     ListNeedUploadFiles.RemoveAt(0);
@@ -1175,30 +1169,30 @@ namespace ZAliyunTool
                         SaveErrorToLocal("合并出错  删除这个断点文件，重新上传");
                         isSplitPart = true;
                         //删除断点文件，重新上传
-                        UploadedUploadPartFiles.Remove(UploadedUploadPartFile);
+                        UploadedUploadPartFiles.Remove(uploadedUploadPartFile);
 
                         var inireq = new InitiateMultipartUploadRequest(BucketName, serverFileName, metaData);
                         var inires = client.InitiateMultipartUpload(inireq);
 
-                        UploadedUploadPartFile = new UploadedUploadPartFile();
-                        UploadedUploadPartFile.UploadId = inires.UploadId;
-                        UploadedUploadPartFile.ServerFileName = serverFileName;
+                        uploadedUploadPartFile = new UploadedUploadPartFile();
+                        uploadedUploadPartFile.UploadId = inires.UploadId;
+                        uploadedUploadPartFile.ServerFileName = serverFileName;
 
                         //获取新的uploadId
-                        uploadId = UploadedUploadPartFile.UploadId;
+                        uploadId = uploadedUploadPartFile.UploadId;
 
-                        if (!UploadedUploadPartFiles.Contains(UploadedUploadPartFile))
+                        if (!UploadedUploadPartFiles.Contains(uploadedUploadPartFile))
                         {
-                            UploadedUploadPartFiles.Add(UploadedUploadPartFile);
+                            UploadedUploadPartFiles.Add(uploadedUploadPartFile);
                         }
                     }
                 }
 
-                if (isSplitPart || UploadedUploadPartFile.PartNumber != Cout)
+                if (isSplitPart || uploadedUploadPartFile.PartNumber != partCount)
                 {
                     //继续上传断开的部分
                     //从上次的断点位置开始继续上传
-                    for (i = UploadedUploadPartFile.PartNumber; i < Cout; i++)
+                    for (i = uploadedUploadPartFile.PartNumber; i < partCount; i++)
                     {
                         // Stops queuing once more than maxbackThreadCount workers exist; remaining
                         // parts wait for a later pass after this batch finishes.
@@ -1228,7 +1222,7 @@ namespace ZAliyunTool
                         // The array order is fixed and read by index in bw_DoWork, UploadPart and
                         // bw_RunWorkerCompleted: client, part request, resume record, completion
                         // request, total part count, queue entry, part stream.
-                        dicBackgroundWorker.Add(backgroundWorker, new object[] { client, upReq, UploadedUploadPartFile, comReq, Cout, fileInfo, fs });
+                        dicBackgroundWorker.Add(backgroundWorker, new object[] { client, upReq, uploadedUploadPartFile, comReq, partCount, fileInfo, fs });
                     }
 
                     foreach (var keyValue in dicBackgroundWorker)
@@ -1242,7 +1236,7 @@ namespace ZAliyunTool
                 // Any failure re-adds the record, which is null if initiation itself failed and is
                 // later dropped by GetUploadedUploadPartFileInfo. Once no workers remain, the
                 // records are saved and a reconnect is scheduled.
-                UploadedUploadPartFiles.Add(UploadedUploadPartFile);
+                UploadedUploadPartFiles.Add(uploadedUploadPartFile);
                 if (backThreadCount == 0)
                 {
                     this.SaveUploadedUploadPartFiles();
@@ -1261,9 +1255,6 @@ namespace ZAliyunTool
         {
             //调用另一个线程
             object[] argList = e.Argument as Object[];
-            var client = argList[0] as OssClient;
-            var request = argList[1] as UploadPartRequest;
-            var uploadedUploadPartFile = argList[2] as UploadedUploadPartFile;
 
             // Runs on a pool thread; a null result after UploadPart's retries is turned into an
             // exception so bw_RunWorkerCompleted receives it in e.Error and takes the reconnect
@@ -1337,7 +1328,6 @@ namespace ZAliyunTool
                     object[] argList = e.Result as Object[];
                     Stream fsStream = argList[6] as Stream;
                     var client = argList[0] as OssClient;
-                    var request = argList[1] as UploadPartRequest;
                     var uploadedUploadPartFile = argList[2] as UploadedUploadPartFile;
 
                     CompleteMultipartUploadRequest completeMultipartUploadRequest = argList[3] as CompleteMultipartUploadRequest;
@@ -1506,7 +1496,7 @@ namespace ZAliyunTool
                 {
                     w = this.maxWidth;
                 }
-                this.picProress.Width = w;
+                this.picProgress.Width = w;
                 Application.DoEvents();
             }));
         }
@@ -1526,7 +1516,7 @@ namespace ZAliyunTool
         }
         /// <summary>
         /// Single-request upload on its own thread, watched from the UI thread by a 500 ms timer.
-        /// The thread sets isUploaded or haError in captured locals. On success the timer pops the
+        /// The thread sets isUploaded or hasError in captured locals. On success the timer pops the
         /// queue and continues; on error or after 60 s it hands over to ReStartUpload, leaving the
         /// file at the queue head for the next attempt.
         /// </summary>
@@ -1559,7 +1549,7 @@ namespace ZAliyunTool
             if (fileInfo.FileInfo.Length != 0)
             {
                 bool isUploaded = false;
-                bool haError = false;
+                bool hasError = false;
                 UploadSingleFileStartTime = DateTime.Now;
                 Timer t = new Timer();
 
@@ -1568,7 +1558,7 @@ namespace ZAliyunTool
                     t.Stop();
 
                     var during = DateTime.Now - UploadSingleFileStartTime;
-                    if ((during.TotalSeconds > waitingSingleFileDuring) | haError)
+                    if ((during.TotalSeconds > waitingSingleFileDuring) | hasError)
                     {
                         if (!IsReStartUpload)
                         {
@@ -1610,7 +1600,7 @@ namespace ZAliyunTool
                     {
                         SaveErrorToLocal(string.Format("出现错误：{0}", fileInfo.ServerFileName) + ex.Message);
                         SaveErrorToLocal(ex.StackTrace);
-                        haError = true;
+                        hasError = true;
                         return;
                     }
 
