@@ -104,7 +104,7 @@ namespace QuavoNo
             info.Delete();
         }
 
-        //保存Logo到阿里云进程
+        //保存Log到阿里云进程
         private void SaveLogToAliyun()
         {
             try
@@ -198,14 +198,14 @@ namespace QuavoNo
             try
             {
                 string dirname = "KeLogs";
-                string erritemp = "";
+                string logEntry = "";
                 // The "初始化程序" step adds an opening banner, so each launch stands out in the log.
                 if (step == "初始化程序")
                 {
-                    erritemp += "*******************************************打开*******************************************\r\n";
+                    logEntry += "*******************************************打开*******************************************\r\n";
                 }
                 // Each entry carries its date and 24-hour time.
-                erritemp = erritemp + "================" + DateTime.Now.ToString("yyyy-MM-dd HH_mm_ss") + "\r\n"
+                logEntry = logEntry + "================" + DateTime.Now.ToString("yyyy-MM-dd HH_mm_ss") + "\r\n"
                                  + step + "\r\n"
                                  + "================";
                 string dir = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + @"\" + dirname + @"\";
@@ -215,26 +215,26 @@ namespace QuavoNo
                 }
                 dir = dir + @"\" + AppUtil.LogFileName + ".log";
 
-                Stream aStream = null;
+                Stream logStream = null;
                 // Appends when the file exists, so one log file gathers every entry written under
                 // the same LogFileName.
                 if (File.Exists(dir))
                 {
-                    aStream = new FileStream(dir, FileMode.Append);
+                    logStream = new FileStream(dir, FileMode.Append);
                 }
                 else
                 {
-                    aStream = new FileStream(dir, FileMode.Create);
+                    logStream = new FileStream(dir, FileMode.Create);
                 }
-                if (aStream != null && !string.IsNullOrEmpty(erritemp))
+                if (logStream != null && !string.IsNullOrEmpty(logEntry))
                 {
                     // Any failure during logging is swallowed, so logging can never take down the
                     // caller.
-                    using (aStream)
+                    using (logStream)
                     {
-                        using (StreamWriter sw = new StreamWriter(aStream))
+                        using (StreamWriter sw = new StreamWriter(logStream))
                         {
-                            sw.WriteLine(erritemp);
+                            sw.WriteLine(logEntry);
                         }
                     }
                 }
@@ -314,11 +314,11 @@ namespace QuavoNo
 
 
             // This post runs whether or not the file exists.
-            var dispather = SynchronizationContext.Current;
+            var dispatcher = SynchronizationContext.Current;
             BackgroundWorker bw = new BackgroundWorker();
             bw.DoWork += (sdr, ev) =>
             {
-                dispather.Post(___ =>
+                dispatcher.Post(___ =>
                 {
                     ComHelper.OnMainWindowLoaded(null);
                 }, null);
@@ -445,11 +445,11 @@ namespace QuavoNo
             // DoWork runs on a background thread and only posts back to the UI context.
             // OnMainWindowLoaded is therefore queued to run after the current startup pass has
             // finished, not inside it.
-            var dispather = SynchronizationContext.Current;
+            var dispatcher = SynchronizationContext.Current;
             BackgroundWorker bw = new BackgroundWorker();
             bw.DoWork += (sdr, ev) =>
             {
-                dispather.Post(___ =>
+                dispatcher.Post(___ =>
                 {
                     ComHelper.OnMainWindowLoaded(null);
                 }, null);
@@ -603,13 +603,13 @@ namespace QuavoNo
 
             // The same deferred OnMainWindowLoaded post is used on both paths. On the open-file
             // path it is started early and the method returns before a new course is created.
-            var dispather = SynchronizationContext.Current;
+            var dispatcher = SynchronizationContext.Current;
             BackgroundWorker bw = new BackgroundWorker();
             if (isOpenFile)
             {
                 bw.DoWork += (sdr, ev) =>
                 {
-                    dispather.Post(___ =>
+                    dispatcher.Post(___ =>
                     {
                         ComHelper.OnMainWindowLoaded(null);
                     }, null);
@@ -646,7 +646,7 @@ namespace QuavoNo
 
             bw.DoWork += (sdr, ev) =>
             {
-                dispather.Post(___ =>
+                dispatcher.Post(___ =>
                 {
                     ComHelper.OnMainWindowLoaded(null);
                 }, null);
@@ -666,7 +666,6 @@ namespace QuavoNo
             using (FileStream stream = File.Open(assemblyFileName, FileMode.Open, FileAccess.Read, FileShare.Read))
             {
                 assemblyPart.Load(stream);
-                stream.Close();
             }
         }
 
@@ -710,7 +709,6 @@ namespace QuavoNo
             LoadLocalAssembly(ap, baseAssemblyPath + @"ImageTools.dll");
             LoadLocalAssembly(ap, baseAssemblyPath + @"ImageTools.IO.Png.dll");
             LoadLocalAssembly(ap, baseAssemblyPath + @"ImageTools.Utils.dll");
-            ap = null;
         }
 
         private void DynamicLoadResources()
@@ -803,8 +801,7 @@ namespace QuavoNo
         {
             if (File.Exists(htmlPath))
             {
-                string content = string.Empty;
-                content = File.ReadAllText(htmlPath);
+                string content = File.ReadAllText(htmlPath);
                 // Removes the InitParams <param> element so the launch options are not applied
                 // again when the page next loads. Example: with start = 10 and "/>" found at 40,
                 // the removal covers 40 + 2 - 10 = 32 characters, which includes the closing "/>".

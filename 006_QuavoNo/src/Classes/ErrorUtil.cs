@@ -72,7 +72,7 @@ namespace QuavoNo.Classes
         /// 保存错误到本地
         /// </summary>
         /// <param name="exceptionObject">错误内容</param>
-        public static void SaveErrorToLoacl(Exception exceptionObject)
+        public static void SaveErrorToLocal(Exception exceptionObject)
         {
             // A null exception writes nothing at all.
             if (exceptionObject != null)
