@@ -33,7 +33,7 @@ namespace Drabenex.Tests
         private Process Start(string initParams, int servicePort = 8731, params string[] helpers)
         {
             Directory.CreateDirectory(Home("Ke/Standard/Assembly"));
-            var app = File.ReadAllText(Path.Combine(StubServer.RepoRoot, "006_QuavoNo", "src", "App.xaml.cs"));
+            var app = File.ReadAllText(Path.Combine(StubServer.RepoRoot, "QuavoNo", "src", "App.xaml.cs"));
             foreach (var name in app.Split('"').Where(s => s.EndsWith(".dll")))
                 File.WriteAllBytes(Home("Ke/Standard/Assembly/" + name), new byte[0]);
             var bin = AppDomain.CurrentDomain.BaseDirectory;
