@@ -67,53 +67,53 @@ namespace Drabenex.Course.WPF.MaterialLibrary
             string FilePath = dir.Parent.Parent.FullName+"\\skin\\default.ini";
             IniReader ini = new IniReader(FilePath);
             var bgc = ini.IniReadValue("Button", "DefaultColor1");
-            Application.Current.Resources["DefaultColor1"] = new SolidColorBrush((Color)ToColor(bgc));
+            Application.Current.Resources["DefaultColor1"] = new SolidColorBrush(ToColor(bgc));
             bgc = ini.IniReadValue("Button", "DefaultColor2");
-            Application.Current.Resources["DefaultColor2"] = new SolidColorBrush((Color)ToColor(bgc));
+            Application.Current.Resources["DefaultColor2"] = new SolidColorBrush(ToColor(bgc));
     
             ///最外框的颜色
             bgc = ini.IniReadValue("MainForm", "FrameColor");
-            Application.Current.Resources["FrameColor"] = new SolidColorBrush((Color)ToColor(bgc));
+            Application.Current.Resources["FrameColor"] = new SolidColorBrush(ToColor(bgc));
 
             //最外框导航按右侧按钮颜色
             bgc = ini.IniReadValue("MainForm", "TopBGColor");
-            Application.Current.Resources["TopBGColor"] = new SolidColorBrush((Color)ToColor(bgc));
+            Application.Current.Resources["TopBGColor"] = new SolidColorBrush(ToColor(bgc));
 
             // SupportColor1 feeds two resources, TopXXColor1 here and XXBackColor1 below.
             bgc = ini.IniReadValue("Button", "SupportColor1");
-            Application.Current.Resources["TopXXColor1"] = new SolidColorBrush((Color)ToColor(bgc));
+            Application.Current.Resources["TopXXColor1"] = new SolidColorBrush(ToColor(bgc));
 
             //最外框导航字体颜色
             bgc = ini.IniReadValue("TopTab", "FontColor");
-            Application.Current.Resources["TopXXColor2"] = new SolidColorBrush((Color)ToColor(bgc));
+            Application.Current.Resources["TopXXColor2"] = new SolidColorBrush(ToColor(bgc));
 
             //最外框导航中addbutton颜色
             bgc = ini.IniReadValue("Button", "SupportColor1");
-            Application.Current.Resources["XXBackColor1"] = new SolidColorBrush((Color)ToColor(bgc));
+            Application.Current.Resources["XXBackColor1"] = new SolidColorBrush(ToColor(bgc));
 
             //滚动条背景色
             bgc = ini.IniReadValue("ScrollBar", "BGColor");
-            Application.Current.Resources["BGColor"] = new SolidColorBrush((Color)ToColor(bgc));
+            Application.Current.Resources["BGColor"] = new SolidColorBrush(ToColor(bgc));
 
             //滚动条中间色
             bgc = ini.IniReadValue("ScrollBar", "FrontColor1");
-            Application.Current.Resources["FrontColor1"] = new SolidColorBrush((Color)ToColor(bgc));
+            Application.Current.Resources["FrontColor1"] = new SolidColorBrush(ToColor(bgc));
 
             //滚动条边缘背色
             bgc = ini.IniReadValue("ScrollBar", "FrontColor2");
-            Application.Current.Resources["FrontColor2"] = new SolidColorBrush((Color)ToColor(bgc));
+            Application.Current.Resources["FrontColor2"] = new SolidColorBrush(ToColor(bgc));
 
             //进度条背景色
             bgc = ini.IniReadValue("ProgressBar", "BGColor");
-            Application.Current.Resources["PBBGColor"] = new SolidColorBrush((Color)ToColor(bgc));
+            Application.Current.Resources["PBBGColor"] = new SolidColorBrush(ToColor(bgc));
 
             //进度条边缘背色
             bgc = ini.IniReadValue("ProgressBar", "FixColor");
-            Application.Current.Resources["PBFrontColor1"] = new SolidColorBrush((Color)ToColor(bgc));
+            Application.Current.Resources["PBFrontColor1"] = new SolidColorBrush(ToColor(bgc));
 
             //进度条运行颜色
             bgc = ini.IniReadValue("ProgressBar", "ProgressColor");
-            Application.Current.Resources["PBFrontColor2"] = new SolidColorBrush((Color)ToColor(bgc)); 
+            Application.Current.Resources["PBFrontColor2"] = new SolidColorBrush(ToColor(bgc)); 
       
             #endregion
             ///远程服务器地址
@@ -126,16 +126,16 @@ namespace Drabenex.Course.WPF.MaterialLibrary
             WwwUrl = confWWW + reader.IniReadValue("RemoteServe", "PublicSite");
             PicUrl = confPIC + reader.IniReadValue("RemoteServe", "PublicSite");
             AppRemoteServe = confAPPWWW + reader.IniReadValue("RemoteServe", "PublicSite");
-            string configaddress1 = ConfigFileAddress + "\\temp.ini";
-            IniReader reader1 = new IniReader(configaddress1);
-            ProxyHost = reader1.IniReadValue("Proxy", "ProxyHost");
-            ProxyUserName = reader1.IniReadValue("Proxy", "ProxyUserName");
-            ProxyPassword = reader1.IniReadValue("Proxy", "ProxyPassword");
+            string tempConfigAddress = ConfigFileAddress + "\\temp.ini";
+            IniReader tempReader = new IniReader(tempConfigAddress);
+            ProxyHost = tempReader.IniReadValue("Proxy", "ProxyHost");
+            ProxyUserName = tempReader.IniReadValue("Proxy", "ProxyUserName");
+            ProxyPassword = tempReader.IniReadValue("Proxy", "ProxyPassword");
             // The stored password is Base64 AES ciphertext and is decrypted once here. An empty
             // value stays "".
             ProxyPassword = Decrypt(ProxyPassword);
-            ProxyPort = reader1.IniReadValue("Proxy", "ProxyPort");
-            ProxyDomain = reader1.IniReadValue("Proxy", "ProxyDomain");
+            ProxyPort = tempReader.IniReadValue("Proxy", "ProxyPort");
+            ProxyDomain = tempReader.IniReadValue("Proxy", "ProxyDomain");
         }
 
         /// <summary>
@@ -244,10 +244,10 @@ namespace Drabenex.Course.WPF.MaterialLibrary
                 {
                     Directory.CreateDirectory(AppoobImageTempPath);
                 }
-                string finame = AppoobImagePath + "GuidDic.info";
-                if (File.Exists(finame))
+                string fileName = AppoobImagePath + "GuidDic.info";
+                if (File.Exists(fileName))
                 {
-                    File.Delete(finame);
+                    File.Delete(fileName);
                 }
                 string[] arrTemp = new string[AppGuidDic.Count];
                 List<string> lstTemp = AppGuidDic.Keys.ToList();
@@ -257,17 +257,17 @@ namespace Drabenex.Course.WPF.MaterialLibrary
                     // first two parts.
                     arrTemp[i] = lstTemp[i] + "|" + AppGuidDic[lstTemp[i]];
                 }
-                File.WriteAllLines(finame, arrTemp);
+                File.WriteAllLines(fileName, arrTemp);
             }
         }
         public static void LoadGuidDic()
         {
-            string finame = AppoobImagePath + "GuidDic.info";
-            if (!File.Exists(finame))
+            string fileName = AppoobImagePath + "GuidDic.info";
+            if (!File.Exists(fileName))
             {
                 return;
             }
-            string[] arrText = File.ReadAllLines(finame);
+            string[] arrText = File.ReadAllLines(fileName);
             foreach(string one in arrText)
             {
                 string[] arrOne = one.Split('|');
@@ -338,14 +338,14 @@ namespace Drabenex.Course.WPF.MaterialLibrary
             {
                 if (string.IsNullOrEmpty(_AppoobImagePath))
                 {
-                    IniReader ini1 = new IniReader(AppIniPath);
-                    string _AppoobImagePath1 = ini1.IniReadValue("Material", "Path");
-                    if (string.IsNullOrEmpty(_AppoobImagePath1))
+                    IniReader ini = new IniReader(AppIniPath);
+                    string materialPath = ini.IniReadValue("Material", "Path");
+                    if (string.IsNullOrEmpty(materialPath))
                     {
-                        _AppoobImagePath1 = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\Ke\\Professional";
+                        materialPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\Ke\\Professional";
                     }
-                    _AppoobImagePath = _AppoobImagePath1 + "\\oob\\Image\\";
-                    AppoobImageTempPath = _AppoobImagePath1 + "\\oob\\Image\\Temp\\";
+                    _AppoobImagePath = materialPath + "\\oob\\Image\\";
+                    AppoobImageTempPath = materialPath + "\\oob\\Image\\Temp\\";
                 }
                 return _AppoobImagePath;
             }

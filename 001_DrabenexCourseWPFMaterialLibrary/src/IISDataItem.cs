@@ -10,13 +10,13 @@ namespace Drabenex.Course.WPF.MaterialLibrary
         /// </summary>
         public IISDataItem(string iisStr)
         {
-            string[] tmp1 = iisStr.Split(new char[] { '|' });
-            VirtualName = tmp1[0];
-            RealName = tmp1[1];
-            SnapshotGuid = tmp1[2];
-            Guid = tmp1[3];
+            string[] fields = iisStr.Split(new char[] { '|' });
+            VirtualName = fields[0];
+            RealName = fields[1];
+            SnapshotGuid = fields[2];
+            Guid = fields[3];
             // A case-insensitive ".gif" gives type "2", and every other extension gives "1".
-            if (tmp1[4].ToLower() == ".gif")
+            if (fields[4].ToLower() == ".gif")
             {
                 Type = "2";
             }

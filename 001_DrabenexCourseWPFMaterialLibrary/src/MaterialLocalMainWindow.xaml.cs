@@ -53,29 +53,29 @@ namespace Drabenex.Course.WPF.MaterialLibrary
             {
                 return;
             }
-            var tmpfile = new FileInfo(AppUtil.ApImageLocalPath);
-            string tmpinifile = tmpfile.DirectoryName + "\\Resource.ini";
-            IniReader tmpIni = new IniReader(tmpinifile);
-            string resourcepath = tmpIni.IniReadValue(tmpfile.Name, "ResourcePath");
+            var localImageFile = new FileInfo(AppUtil.ApImageLocalPath);
+            string resourceIni = localImageFile.DirectoryName + "\\Resource.ini";
+            IniReader resourceIniReader = new IniReader(resourceIni);
+            string resourcepath = resourceIniReader.IniReadValue(localImageFile.Name, "ResourcePath");
             // ResourcePath is appended with no separator, so it must start with a backslash. For
             // example, "D:\lib" + "\res" gives "D:\lib\res". A missing directory throws.
-            var paths = Directory.EnumerateDirectories(tmpfile.DirectoryName + resourcepath).ToList();
+            var paths = Directory.EnumerateDirectories(localImageFile.DirectoryName + resourcepath).ToList();
             AppUtil.ApImageLocalResourceBasePath = resourcepath;
-            AppUtil.AppImageLocalDesc = tmpIni.IniReadValue(tmpfile.Name, "Des");
+            AppUtil.AppImageLocalDesc = resourceIniReader.IniReadValue(localImageFile.Name, "Des");
             foreach (var item in paths)
             {
-                var tmppath = new DirectoryInfo(item);
-                MeterialTypeItem tmp = new MeterialTypeItem();
-                tmp.MouseEnter += meterialTypeItem_MouseEnter;
-                tmp.MouseLeave += new MouseEventHandler(meterialTypeItem_MouseLeave);
-                tmp.MouseLeftButtonDown += meterialTypeItem_MouseLeftButtonDown;
-                var tmpInfo = new MeterialImageTypeInfo() { Name = tmppath.Name, Code = tmppath.FullName, Path = tmppath.FullName };
-                tmp.MeterialImageTypeInfo = tmpInfo;
-                tmp.InitValue();
-                spJingtaiSucai.Children.Add(tmp);
-                List<string> tmpfiles = Directory.EnumerateFiles(item).ToList();
+                var directory = new DirectoryInfo(item);
+                MeterialTypeItem typeItem = new MeterialTypeItem();
+                typeItem.MouseEnter += meterialTypeItem_MouseEnter;
+                typeItem.MouseLeave += new MouseEventHandler(meterialTypeItem_MouseLeave);
+                typeItem.MouseLeftButtonDown += meterialTypeItem_MouseLeftButtonDown;
+                var typeInfo = new MeterialImageTypeInfo() { Name = directory.Name, Code = directory.FullName, Path = directory.FullName };
+                typeItem.MeterialImageTypeInfo = typeInfo;
+                typeItem.InitValue();
+                spJingtaiSucai.Children.Add(typeItem);
+                List<string> files = Directory.EnumerateFiles(item).ToList();
                 // Only top-level files of each category are added. The list is not cleared here.
-                AppUtil.LocalFiles.AddRange(tmpfiles);
+                AppUtil.LocalFiles.AddRange(files);
 
             }
         }
@@ -85,9 +85,9 @@ namespace Drabenex.Course.WPF.MaterialLibrary
 
         void meterialTypeItem_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            MeterialTypeItem tmp = sender as MeterialTypeItem;
+            MeterialTypeItem item = sender as MeterialTypeItem;
             // Clicking the current category does nothing, so it is not reloaded.
-            if (CurrentMeterialTypeItem == tmp) { }
+            if (CurrentMeterialTypeItem == item) { }
             else
             {
                 if (CurrentMeterialTypeItem != null)
@@ -95,11 +95,11 @@ namespace Drabenex.Course.WPF.MaterialLibrary
                     CurrentMeterialTypeItem.SetUnselected();
                     CurrentMeterialTypeItem.IsSelected = false;
                 }
-                if (!tmp.IsSelected)
+                if (!item.IsSelected)
                 {
-                    tmp.SetSelected();
-                    tmp.IsSelected = true;
-                    CurrentMeterialTypeItem = tmp;
+                    item.SetSelected();
+                    item.IsSelected = true;
+                    CurrentMeterialTypeItem = item;
 
                     AppUtil.MeterialImageLocalControl.SetEmptySearchText();
                     AppUtil.MeterialImageLocalControl.InitLocalListData("0", "12", CurrentMeterialTypeItem.MeterialImageTypeInfo.Code, "");
@@ -121,14 +121,14 @@ namespace Drabenex.Course.WPF.MaterialLibrary
         }
         void meterialTypeItem_MouseLeave(object sender, MouseEventArgs e)
         {
-            MeterialTypeItem tmp = sender as MeterialTypeItem;
-            tmp.SetMouseLeave();
+            MeterialTypeItem item = sender as MeterialTypeItem;
+            item.SetMouseLeave();
         }
 
         void meterialTypeItem_MouseEnter(object sender, MouseEventArgs e)
         {
-            MeterialTypeItem tmp = sender as MeterialTypeItem;
-            tmp.SetMouseEnter();
+            MeterialTypeItem item = sender as MeterialTypeItem;
+            item.SetMouseEnter();
         }
         /// <summary>
         /// 切换到web资料库
@@ -138,8 +138,8 @@ namespace Drabenex.Course.WPF.MaterialLibrary
         void tbQiehuan_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             // A new web window is created on every switch. This window is hidden, not closed.
-            MaterialMainWindow tmp = new MaterialMainWindow();
-            tmp.Show();
+            MaterialMainWindow mainWindow = new MaterialMainWindow();
+            mainWindow.Show();
             this.Hide();
         }
 

@@ -64,7 +64,7 @@ namespace Drabenex.Course.WPF.MaterialLibrary
             InitializeComponent();
             this.MouseLeftButtonDown += new MouseButtonEventHandler(MainWindow_MouseLeftButtonDown);
             this.Loaded += new RoutedEventHandler(MaterialMainWindow_Loaded);
-            gdlocalJintaisucai.MouseLeftButtonDown += new MouseButtonEventHandler(gdlocalJintaisucai_MouseLeftButtonDown);
+            gdlocalJingtaisucai.MouseLeftButtonDown += new MouseButtonEventHandler(gdlocalJintaisucai_MouseLeftButtonDown);
             gdDongtaisucai.MouseLeftButtonDown += new MouseButtonEventHandler(gdDongtaisucai_MouseLeftButtonDown);
             gdxiliesucai.MouseLeftButtonDown += new MouseButtonEventHandler(gdxiliesucai_MouseLeftButtonDown);
             gdJingtaisucai.MouseLeftButtonDown += new MouseButtonEventHandler(gdJingtaisucai_MouseLeftButtonDown);
@@ -145,14 +145,14 @@ namespace Drabenex.Course.WPF.MaterialLibrary
         {
             imglocalUp.Visibility = System.Windows.Visibility.Visible;
             imglocalDown.Visibility = System.Windows.Visibility.Hidden;
-            splocalJintaiSucai.Visibility = System.Windows.Visibility.Visible;
+            splocalJingtaiSucai.Visibility = System.Windows.Visibility.Visible;
         }
 
         private void imglocalUp_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             imglocalUp.Visibility = System.Windows.Visibility.Hidden;
             imglocalDown.Visibility = System.Windows.Visibility.Visible;
-            splocalJintaiSucai.Visibility = System.Windows.Visibility.Hidden;
+            splocalJingtaiSucai.Visibility = System.Windows.Visibility.Hidden;
         }
 
         private void imgDongtaiDown_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
@@ -237,8 +237,8 @@ namespace Drabenex.Course.WPF.MaterialLibrary
                 // The temp file name is a fresh GUID on every pick, unlike guidvalue, so two picks
                 // of the same image never share a hand-off file. The path is joined by plain
                 // concatenation, so AppoobImageTempPath must end with a separator.
-                string _Temp = AppUtil.AppoobImageTempPath + Guid.NewGuid().ToString();
-                using (StreamWriter tempwriter = File.CreateText(_Temp))
+                string tempPath = AppUtil.AppoobImageTempPath + Guid.NewGuid().ToString();
+                using (StreamWriter tempwriter = File.CreateText(tempPath))
                 {
                     // The hand-off payload is three fields split by '|': a fixed tag, the full
                     // chosen path, and the stable GUID for that file. A path containing '|' would
@@ -249,7 +249,7 @@ namespace Drabenex.Course.WPF.MaterialLibrary
                 // Hiding the main window and not closing it keeps the process and its timer alive
                 // until the hand-off file is consumed.
                 Application.Current.MainWindow.Hide();
-                HideMe(_Temp);
+                HideMe(tempPath);
             }
         }
 
@@ -261,7 +261,7 @@ namespace Drabenex.Course.WPF.MaterialLibrary
         private void HideMe(string temppath)
         {
             DispatcherTimer timer = new DispatcherTimer();
-            timer.Tick += (xx, xxx) =>
+            timer.Tick += (s, args) =>
             {
                 if (!File.Exists(temppath))
                 {
@@ -350,8 +350,8 @@ namespace Drabenex.Course.WPF.MaterialLibrary
                     spJingtaiSucai.Visibility = System.Windows.Visibility.Hidden;
                     gdxiliesucai.Visibility = System.Windows.Visibility.Hidden;
                     spxilieSucai.Visibility = System.Windows.Visibility.Hidden;
-                    gdlocalJintaisucai.Visibility = System.Windows.Visibility.Hidden;
-                    splocalJintaiSucai.Visibility = System.Windows.Visibility.Hidden;
+                    gdlocalJingtaisucai.Visibility = System.Windows.Visibility.Hidden;
+                    splocalJingtaiSucai.Visibility = System.Windows.Visibility.Hidden;
                     tbChooseLocalImage.Visibility = System.Windows.Visibility.Hidden;
                     localrow.Height = new GridLength(0);
                 }
@@ -371,7 +371,7 @@ namespace Drabenex.Course.WPF.MaterialLibrary
                 spJingtaiSucai.Visibility = System.Windows.Visibility.Hidden;
                 gdDongtaisucai.Visibility = System.Windows.Visibility.Hidden;
                 spDongtaiSucai.Visibility = System.Windows.Visibility.Hidden;
-                splocalJintaiSucai.Visibility = System.Windows.Visibility.Visible;
+                splocalJingtaiSucai.Visibility = System.Windows.Visibility.Visible;
                 meterialLocalTypeItem_MouseLeftButtonDown(null, null);
             }
             AppUtil.LoadGuidDic();
@@ -548,7 +548,7 @@ namespace Drabenex.Course.WPF.MaterialLibrary
                                 meterialImageTypeInfo.Path = directoryinfo.FullName;
                                 meterialTypeItem.MeterialImageTypeInfo = meterialImageTypeInfo;
                                 meterialTypeItem.InitValue();
-                                splocalJintaiSucai.Children.Add(meterialTypeItem);
+                                splocalJingtaiSucai.Children.Add(meterialTypeItem);
                                 try
                                 {
                                     List<string> filelist = Directory.EnumerateFiles(item).ToList<string>();
@@ -595,7 +595,7 @@ namespace Drabenex.Course.WPF.MaterialLibrary
                         meterialImageTypeInfo.Path = directoryinfo.FullName;
                         meterialTypeItem.MeterialImageTypeInfo = meterialImageTypeInfo;
                         meterialTypeItem.InitValue();
-                        splocalJintaiSucai.Children.Add(meterialTypeItem);
+                        splocalJingtaiSucai.Children.Add(meterialTypeItem);
                         List<string> filelist = Directory.EnumerateFiles(item).ToList<string>();
                         if (AppUtil.ApImageChooseType == "1" || AppUtil.ApImageChooseType == "2")
                         {
@@ -621,7 +621,7 @@ namespace Drabenex.Course.WPF.MaterialLibrary
                 meterialImageTypeInfo.Path = directoryinfo.FullName;
                 meterialTypeItem.MeterialImageTypeInfo = meterialImageTypeInfo;
                 meterialTypeItem.InitValue();
-                splocalJintaiSucai.Children.Add(meterialTypeItem);
+                splocalJingtaiSucai.Children.Add(meterialTypeItem);
                 var filelist = Directory.EnumerateFiles(AppUtil.CommonSucaiPath).ToList<string>();
                 if (AppUtil.ApImageChooseType == "1" || AppUtil.ApImageChooseType == "2")
                 {
@@ -643,7 +643,7 @@ namespace Drabenex.Course.WPF.MaterialLibrary
             meterialImageTypeInfoChooseLocal.Code = "选择本地图片";
             meterialTypeItemChooseLocal.MeterialImageTypeInfo = meterialImageTypeInfoChooseLocal;
             meterialTypeItemChooseLocal.InitValue();
-            splocalJintaiSucai.Children.Add(meterialTypeItemChooseLocal);
+            splocalJingtaiSucai.Children.Add(meterialTypeItemChooseLocal);
         }
 
         /// <summary>
@@ -689,8 +689,8 @@ namespace Drabenex.Course.WPF.MaterialLibrary
                 }
                 // A fresh name per pick, joined by concatenation, so AppoobImageTempPath must end
                 // with a separator.
-                string _Temp = AppUtil.AppoobImageTempPath + Guid.NewGuid().ToString();
-                using (StreamWriter tempwriter = File.CreateText(_Temp))
+                string tempPath = AppUtil.AppoobImageTempPath + Guid.NewGuid().ToString();
+                using (StreamWriter tempwriter = File.CreateText(tempPath))
                 {
                     tempwriter.Write("ChooseLocalImage|" + fileDialog.FileName + "|" + guidvalue);
                 }
@@ -698,7 +698,7 @@ namespace Drabenex.Course.WPF.MaterialLibrary
                 // a file that was actually handed off.
                 AppUtil.SaveGuidDic();
                 Application.Current.MainWindow.Hide();
-                HideMe(_Temp);
+                HideMe(tempPath);
             }
         }
         /// <summary>
@@ -772,15 +772,14 @@ namespace Drabenex.Course.WPF.MaterialLibrary
         {
             string url = "http://" + AppUtil.AppRemoteServe + "/typeAndOrg/infoList?type=typeMate";
             WebClient downloader = AppUtil.CreateWebClient();
-            downloader.OpenReadCompleted += (_, __) =>
+            downloader.OpenReadCompleted += (s, args) =>
             {
-                string result = string.Empty;
-                if (__.Error == null)
+                if (args.Error == null)
                 {
                     JObject entity = null;
                     try
                     {
-                        using (StreamReader sr = new StreamReader(__.Result))
+                        using (StreamReader sr = new StreamReader(args.Result))
                         {
                             string receiveStream = sr.ReadToEnd();
                             entity = (JObject)JsonConvert.DeserializeObject(receiveStream);
@@ -975,7 +974,7 @@ namespace Drabenex.Course.WPF.MaterialLibrary
         /// </summary>
         /// <param name="o"></param>
         /// <param name="e"></param>
-        private void OnMouseButtonDoubleClickTitleGird(object o, MouseButtonEventArgs e)
+        private void OnMouseButtonDoubleClickTitleGrid(object o, MouseButtonEventArgs e)
         {
             Max_MouseLeftButtonDown(null, null);
         }

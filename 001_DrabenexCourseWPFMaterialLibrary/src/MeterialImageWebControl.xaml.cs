@@ -36,7 +36,7 @@ namespace Drabenex.Course.WPF.MaterialLibrary
         private bool isGoPage = false;
         private bool isLoading = false;
         private bool isScroll = false;
-        private int pageNumberx = 0;
+        private int currentPageNumber = 0;
         /// <summary>
         /// 当前列表的每页个数：由窗口大小算出，滚动追加沿用
         /// </summary>
@@ -343,7 +343,7 @@ namespace Drabenex.Course.WPF.MaterialLibrary
             popSearch2.IsOpen = false;
             popSearch.Visibility = System.Windows.Visibility.Hidden;
             popSearch2.Visibility = System.Windows.Visibility.Hidden;
-            txtLostFouse.Focus();
+            txtLostFocus.Focus();
         }
 
         void MeterialImageWebControl_Loaded(object sender, RoutedEventArgs e)
@@ -430,7 +430,7 @@ namespace Drabenex.Course.WPF.MaterialLibrary
             // and the current items. Every other caller starts over at the page it asks for.
             if (!isScroll)
             {
-                pageNumberx = System.Convert.ToInt32(pageNumber);
+                currentPageNumber = System.Convert.ToInt32(pageNumber);
                 DisposeWebListData();
                 //计算页数
                 int columnNum = 0;
@@ -451,7 +451,7 @@ namespace Drabenex.Course.WPF.MaterialLibrary
                 pageSize = listPageSize;
             }
             string url = "http://" + AppUtil.AppRemoteServe + "/material/queryPage?pageNumber={0}&pageSize={1}&typeCode={2}&q={3}&isClient=true&isFlow=true";
-            url = string.Format(url, pageNumberx, pageSize, classType, Uri.EscapeDataString(searchText ?? ""));
+            url = string.Format(url, currentPageNumber, pageSize, classType, Uri.EscapeDataString(searchText ?? ""));
             if (!string.IsNullOrEmpty(picId))
             {
                 url = url + "&pacId=" + picId;
@@ -471,20 +471,19 @@ namespace Drabenex.Course.WPF.MaterialLibrary
             url = url + "&sort=" + SortString;
             WebClient webclient = AppUtil.CreateWebClient();
             int version = listVersion;
-            webclient.OpenReadCompleted += (_, __) =>
+            webclient.OpenReadCompleted += (s, args) =>
             {
                 // A response for a list that a newer search has replaced is dropped.
                 if (version != listVersion)
                 {
                     return;
                 }
-                var json = string.Empty;
-                if (__.Error == null)
+                if (args.Error == null)
                 {
                     JObject jObj = null;
                     try
                     {
-                        using (StreamReader reader = new StreamReader(__.Result))
+                        using (StreamReader reader = new StreamReader(args.Result))
                         {
                             var content = reader.ReadToEnd();
                             jObj = (JObject)(JsonConvert.DeserializeObject(content));
@@ -544,9 +543,6 @@ namespace Drabenex.Course.WPF.MaterialLibrary
                         MessageBox.Show("连接服务器失败，请稍后再试", "系统提示");
                     }
                 }
-                else
-                {
-                }
                 // This is cleared whether the request succeeds or fails, so a failed request never
                 // blocks scroll loading for good.
                 isLoading = false;
@@ -554,7 +550,7 @@ namespace Drabenex.Course.WPF.MaterialLibrary
             webclient.OpenReadAsync(new Uri(url));
             // The counter goes up as soon as the request is sent, so the next scroll asks for the
             // following page even if this one fails.
-            pageNumberx++;
+            currentPageNumber++;
         }
 
         /// <summary>
@@ -715,7 +711,7 @@ namespace Drabenex.Course.WPF.MaterialLibrary
             // Each extension is taken from the last "." onward. For example, "a/b.c/x.png" gives
             // ".png". A URL with no "." makes Substring(-1) throw.
             materialInfo.PrewFileType = materialInfo.PrewUrl.Substring(materialInfo.PrewUrl.LastIndexOf("."));
-            materialInfo.SmallTFileype = materialInfo.SuoluetuUrl.Substring(materialInfo.SuoluetuUrl.LastIndexOf("."));
+            materialInfo.SmallFileType = materialInfo.SuoluetuUrl.Substring(materialInfo.SuoluetuUrl.LastIndexOf("."));
             materialInfo.EntityFileType = materialInfo.EntityUrl.Substring(materialInfo.EntityUrl.LastIndexOf("."));
             materialInfo.SucaibaoId = json["pacId"].ToString();
             materialInfo.SucaibaoName = json["pacName"].ToString();
@@ -772,7 +768,7 @@ namespace Drabenex.Course.WPF.MaterialLibrary
                 // id and extension come from the server, so the result is checked against its
                 // folder before anything is written.
                 string localEntityPath = AppUtil.AppoobImageEntityFolderPath + DownloadMeterialImageItem.MaterialInfo.Id + DownloadMeterialImageItem.MaterialInfo.EntityFileType;
-                string localSmallPath = AppUtil.AppoobImageSmallFolderPath + DownloadMeterialImageItem.MaterialInfo.Id + DownloadMeterialImageItem.MaterialInfo.SmallTFileype;
+                string localSmallPath = AppUtil.AppoobImageSmallFolderPath + DownloadMeterialImageItem.MaterialInfo.Id + DownloadMeterialImageItem.MaterialInfo.SmallFileType;
                 // If either target path would land outside its folder, nothing is downloaded. The
                 // flag is reset so that a later insert is not blocked.
                 if (!IsPathInsideFolder(AppUtil.AppoobImageEntityFolderPath, localEntityPath)
@@ -827,16 +823,16 @@ namespace Drabenex.Course.WPF.MaterialLibrary
                 popup.HorizontalOffset = Application.Current.MainWindow.Left;
                 popup.VerticalOffset = Application.Current.MainWindow.Top;
                 popup.AllowsTransparency = true;
-                BusyIndicator BusyIndicator2 = new BusyIndicator();
-                popup.Child = BusyIndicator2;
-                WebClient webclient2 = AppUtil.CreateWebClient();
-                webclient2.DownloadProgressChanged += (sender, args) =>
+                BusyIndicator busyIndicator = new BusyIndicator();
+                popup.Child = busyIndicator;
+                WebClient downloadClient = AppUtil.CreateWebClient();
+                downloadClient.DownloadProgressChanged += (sender, args) =>
                     {
-                        BusyIndicator2.SetProgressPercentage(args.ProgressPercentage);
+                        busyIndicator.SetProgressPercentage(args.ProgressPercentage);
                     };
                 // This callback is raised on the UI thread because the WebClient was started from
                 // it. That lets it close the popup and show message boxes directly.
-                webclient2.DownloadFileCompleted += (sender, args) =>
+                downloadClient.DownloadFileCompleted += (sender, args) =>
                 {
                     if (args.Error != null)
                     {
@@ -865,9 +861,9 @@ namespace Drabenex.Course.WPF.MaterialLibrary
                 };
                 // The progress title and the opening of the popup come after the download starts,
                 // which is fine because progress events are queued to this same thread.
-                webclient2.DownloadFileAsync(new Uri(DownloadMeterialImageItem.MaterialInfo.EntityUrl), localEntityPath);
-                BusyIndicator2.SetProgressTitle("正在下载：" + DownloadMeterialImageItem.MaterialInfo.Name);
-                BusyIndicator2.SetProgressPercentage(0);
+                downloadClient.DownloadFileAsync(new Uri(DownloadMeterialImageItem.MaterialInfo.EntityUrl), localEntityPath);
+                busyIndicator.SetProgressTitle("正在下载：" + DownloadMeterialImageItem.MaterialInfo.Name);
+                busyIndicator.SetProgressPercentage(0);
                 popup.IsOpen = true;
             }
             else
@@ -940,7 +936,7 @@ namespace Drabenex.Course.WPF.MaterialLibrary
         private void HideMe(string temppath)
         {
             DispatcherTimer t = new DispatcherTimer();
-            t.Tick += (xx, xxx) =>
+            t.Tick += (s, args) =>
                 {
                     if (!System.IO.File.Exists(temppath))
                     {

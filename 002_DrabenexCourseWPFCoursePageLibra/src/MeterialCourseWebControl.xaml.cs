@@ -787,7 +787,7 @@ namespace Drabenex.Course.WPF.CoursePageLibrary
             info.PrewFileType = info.PrewUrl.Substring(info.PrewUrl.LastIndexOf("."));
 
             //缩略图片类型
-            info.SmallTFileype = info.SuoluetuUrl.Substring(info.SuoluetuUrl.LastIndexOf("."));
+            info.SmallFileType = info.SuoluetuUrl.Substring(info.SuoluetuUrl.LastIndexOf("."));
 
             //实体图片类型
             info.EntityFileType = info.EntityUrl.Substring(info.EntityUrl.LastIndexOf("."));
@@ -861,7 +861,7 @@ namespace Drabenex.Course.WPF.CoursePageLibrary
 
                 // 文件目录
                 string localEntityPath = AppUtil.AppoobCourseEntityFolderPath + DownloadMeteriaCourseItem.MaterialInfo.Id + DownloadMeteriaCourseItem.MaterialInfo.EntityFileType;
-                string localSmallPath = AppUtil.AppoobCourseSmallFolderPath + DownloadMeteriaCourseItem.MaterialInfo.Id + DownloadMeteriaCourseItem.MaterialInfo.SmallTFileype;
+                string localSmallPath = AppUtil.AppoobCourseSmallFolderPath + DownloadMeteriaCourseItem.MaterialInfo.Id + DownloadMeteriaCourseItem.MaterialInfo.SmallFileType;
 
                 // 下载缩略图；下载失败时记录保留服务端的缩略图地址
                 bool smallSaved = false;

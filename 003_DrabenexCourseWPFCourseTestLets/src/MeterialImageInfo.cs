@@ -104,7 +104,7 @@ namespace Drabenex.Course.WPF.CourseTestLets
         /// <summary>
         /// 缩略图文件类型
         /// </summary>
-        public string SmallTFileype { get; set; }
+        public string SmallFileType { get; set; }
         /// <summary>
         /// 搜索关键字
         /// </summary>

@@ -519,7 +519,7 @@ namespace Drabenex.Course.WPF.CourseTestLets
             materialImageInfo.EntityUrl = (json["url"]).ToString();
             materialImageInfo.JsonEntity = json;
             materialImageInfo.PrewFileType = materialImageInfo.PrewUrl.Substring(materialImageInfo.PrewUrl.LastIndexOf("."));
-            materialImageInfo.SmallTFileype = materialImageInfo.SuoluetuUrl.Substring(materialImageInfo.SuoluetuUrl.LastIndexOf("."));
+            materialImageInfo.SmallFileType = materialImageInfo.SuoluetuUrl.Substring(materialImageInfo.SuoluetuUrl.LastIndexOf("."));
             materialImageInfo.EntityFileType = materialImageInfo.EntityUrl.Substring(materialImageInfo.EntityUrl.LastIndexOf("."));
             return materialImageInfo;
         }
@@ -562,7 +562,7 @@ namespace Drabenex.Course.WPF.CourseTestLets
                     Directory.CreateDirectory(AppUtil.AppoobImageSmallFolderPath);
                 }
                 string localEntityPath = AppUtil.AppoobImageEntityFolderPath + DownloadMeterialImageItem.MaterialInfo.Id + DownloadMeterialImageItem.MaterialInfo.EntityFileType;
-                string localSmallPath = AppUtil.AppoobImageSmallFolderPath + DownloadMeterialImageItem.MaterialInfo.Id + DownloadMeterialImageItem.MaterialInfo.SmallTFileype;
+                string localSmallPath = AppUtil.AppoobImageSmallFolderPath + DownloadMeterialImageItem.MaterialInfo.Id + DownloadMeterialImageItem.MaterialInfo.SmallFileType;
 
 
                 // 缩略图下载失败时保留服务端的缩略图地址

@@ -21,7 +21,7 @@ namespace Drabenex.Course.WPF.CourseLibrary
         public string TmplShutUrl { get; set; }
         public JObject JsonEntity { get; set; }
         public string PrewFileType { get; set; }
-        public string SmallTFileype { get; set; }
+        public string SmallFileType { get; set; }
         public string EntityFileType { get; set; }
         public string SucaibaoId { get; set; }
         public string SucaibaoName { get; set; }

@@ -62,7 +62,7 @@ namespace Drabenex.Course.WPF.MaterialLibrary
         /// Index of the next page to load. Every non-scroll load resets it to 0, and it advances
         /// after each page is added.
         /// </summary>
-        int pageNumberx = 0;
+        int currentPageNumber = 0;
 
         List<MeterialLocalImageItem> MeterialLocalImageItemList = new List<MeterialLocalImageItem>();
 
@@ -327,13 +327,13 @@ namespace Drabenex.Course.WPF.MaterialLibrary
         /// </summary>
         public void SettxtSearch_LostFocus()
         {
-            // Closes both scope popups and moves focus to the zero-size txtLostFouse. That takes
+            // Closes both scope popups and moves focus to the zero-size txtLostFocus. That takes
             // focus off txtSearch, so its placeholder comes back if the box is empty.
             popSearch.IsOpen = false;
             popSearch2.IsOpen = false;
             popSearch.Visibility = System.Windows.Visibility.Hidden;
             popSearch2.Visibility = System.Windows.Visibility.Hidden;
-            txtLostFouse.Focus();
+            txtLostFocus.Focus();
         }
 
         private void MeterialImageLocalControl_Loaded(object sender, RoutedEventArgs e)
@@ -412,7 +412,7 @@ namespace Drabenex.Course.WPF.MaterialLibrary
 
         /// <summary>
         /// Builds one page of tiles from AppUtil.LocalFiles. A call made outside a scroll clears the
-        /// list and loads the pageNumber argument; a scroll appends page pageNumberx. The page size
+        /// list and loads the pageNumber argument; a scroll appends page currentPageNumber. The page size
         /// is the one given with page 0 of the listing.
         /// </summary>
         public void InitLocalListData(string pageNumber = "0",string pageSize="30",string forderPath="",string searchText="")
@@ -426,13 +426,13 @@ namespace Drabenex.Course.WPF.MaterialLibrary
             pageSize = listPageSize;
             if(!isScroll)
             {
-                pageNumberx = Convert.ToInt32(pageNumber);
+                currentPageNumber = Convert.ToInt32(pageNumber);
                 DisposeLocalListData();
             }
 
             List<string> list = null;
 
-            int pageNumberInt = Convert.ToInt32(pageNumberx);
+            int pageNumberInt = Convert.ToInt32(currentPageNumber);
             
             int pageSizeInt = Convert.ToInt32(pageSize);
 
@@ -495,7 +495,7 @@ namespace Drabenex.Course.WPF.MaterialLibrary
                 pageSizex = list.Count - pageNumberInt * pageSizeInt;
             }
 
-            // A page past the end adds nothing and leaves pageNumberx unchanged.
+            // A page past the end adds nothing and leaves currentPageNumber unchanged.
             if (pageNumberInt + 1 > pageCount)
             {
             }
@@ -541,7 +541,7 @@ namespace Drabenex.Course.WPF.MaterialLibrary
                 {
                     tipImage.Visibility = Visibility.Visible;
                 }
-                pageNumberx++;
+                currentPageNumber++;
                 isLoading = false;
                 
             }
@@ -730,7 +730,7 @@ namespace Drabenex.Course.WPF.MaterialLibrary
         private void HideMe(string temppath)
         {
             DispatcherTimer dispatcherTimer = new DispatcherTimer();
-            dispatcherTimer.Tick += delegate(object xx, EventArgs xxx)
+            dispatcherTimer.Tick += delegate(object s, EventArgs args)
                                         {
                                             if (!File.Exists(temppath))
                                             {
