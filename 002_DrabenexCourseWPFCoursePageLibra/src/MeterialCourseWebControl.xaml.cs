@@ -56,7 +56,7 @@ namespace Drabenex.Course.WPF.CoursePageLibrary
         /// <summary>
         ///     当前搜索页码
         /// </summary>
-        private int pageNumberx = 0;
+        private int currentPageNumber = 0;
 
         /// <summary>
         ///     当前列表的每页个数：由窗口大小算出，滚动追加沿用
@@ -122,7 +122,7 @@ namespace Drabenex.Course.WPF.CoursePageLibrary
             this.tbRiqi.MouseLeftButtonDown += new MouseButtonEventHandler(this.tbRiqi_MouseLeftButtonDown);
 
             this.svWP.ScrollChanged += new ScrollChangedEventHandler(this.svWP_ScrollChanged);
-            this.pageControl.MouseWheel += new MouseWheelEventHandler(this.MeterialImageWebControl_MouseWheel);
+            this.pageControl.MouseWheel += new MouseWheelEventHandler(this.MeterialCourseWebControl_MouseWheel);
 
             Application.Current.MainWindow.SizeChanged += new SizeChangedEventHandler(this.MainWindow_SizeChanged);
         }
@@ -175,12 +175,12 @@ namespace Drabenex.Course.WPF.CoursePageLibrary
         /// </summary>
         /// <param name="sender">sender</param>
         /// <param name="e">e</param>
-        private void MeterialImageWebControl_MouseWheel(object sender, MouseWheelEventArgs e)
+        private void MeterialCourseWebControl_MouseWheel(object sender, MouseWheelEventArgs e)
         {
             // 判断鼠标滚动速度
             if (_lastClickTime != null)
             {
-                if (DateTime.Now.Subtract((DateTime)_lastClickTime).TotalMilliseconds <= MaxClickInterval)
+                if (DateTime.Now.Subtract(_lastClickTime.Value).TotalMilliseconds <= MaxClickInterval)
                 {
                     return;
                 }
@@ -270,7 +270,7 @@ namespace Drabenex.Course.WPF.CoursePageLibrary
             if (this.IsSearchByPic)
             {
                 this.svWP.ScrollToTop();
-                this.pageNumberx = 0;
+                this.currentPageNumber = 0;
                 this.DisposeWebListData();
                 this.InitWebListData("0", "30", string.Empty, string.Empty, this.PicId);
                 return;
@@ -279,7 +279,7 @@ namespace Drabenex.Course.WPF.CoursePageLibrary
             if (!string.IsNullOrEmpty(this.PicId))
             {
                 this.svWP.ScrollToTop();
-                this.pageNumberx = 0;
+                this.currentPageNumber = 0;
                 this.DisposeWebListData();
                 this.InitWebListData(index.ToString(), "30", string.Empty, string.Empty, this.PicId);
                 return;
@@ -293,7 +293,7 @@ namespace Drabenex.Course.WPF.CoursePageLibrary
             }
 
             this.svWP.ScrollToTop();
-            this.pageNumberx = 0;
+            this.currentPageNumber = 0;
             this.DisposeWebListData();
             this.InitWebListData(index.ToString(), "30", classType, this.SearchText);
         }
@@ -321,7 +321,7 @@ namespace Drabenex.Course.WPF.CoursePageLibrary
             AppUtil.MaterialMainWindow.SetEmptyMeterialTypeItem();
             this.SetEmptySearchText();
             this.svWP.ScrollToTop();
-            this.pageNumberx = 0;
+            this.currentPageNumber = 0;
             this.DisposeWebListData();
             this.InitWebListData("0", "60", string.Empty, string.Empty, this.PicId);
         }
@@ -413,7 +413,7 @@ namespace Drabenex.Course.WPF.CoursePageLibrary
             {
                 AppUtil.MaterialMainWindow.SetEmptyMeterialTypeItem();
                 this.svWP.ScrollToTop();
-                this.pageNumberx = 0;
+                this.currentPageNumber = 0;
                 this.DisposeWebListData();
                 this.InitWebListData("0", "60", string.Empty, this.SearchText);
             }
@@ -427,7 +427,7 @@ namespace Drabenex.Course.WPF.CoursePageLibrary
                 }
 
                 this.svWP.ScrollToTop();
-                this.pageNumberx = 0;
+                this.currentPageNumber = 0;
                 this.DisposeWebListData();
                 this.InitWebListData("0", "60", classType, this.SearchText);
             }
@@ -479,7 +479,7 @@ namespace Drabenex.Course.WPF.CoursePageLibrary
             this.popSearch.Visibility = Visibility.Collapsed;
             this.popSearch2.Visibility = Visibility.Collapsed;
 
-            this.txtLostFouse.Focus();
+            this.txtLostFocus.Focus();
         }
 
         /// <summary>
@@ -547,7 +547,7 @@ namespace Drabenex.Course.WPF.CoursePageLibrary
         public void DisposeWebListData()
         {
             this.svWP.ScrollToTop();
-            this.pageNumberx = 0;
+            this.currentPageNumber = 0;
             this.wpList.Children.Clear();
             foreach (MeteriaCourseItem info in this.MeteriaCourseItemList)
             {
@@ -574,24 +574,24 @@ namespace Drabenex.Course.WPF.CoursePageLibrary
         {
             if (!this.isScroll)
             {
-                int num = 0, heigyNum = 0;
+                int columnNum = 0, rowNum = 0;
 
                 // 横版
                 if (AppUtil.IsHorizontal)
                 {
-                    num = Convert.ToInt32((AppUtil.AppWidth - 20)) / 320;
-                    heigyNum = Convert.ToInt32((AppUtil.AppHeight - 60)) / 215 + 1;
+                    columnNum = Convert.ToInt32((AppUtil.AppWidth - 20)) / 320;
+                    rowNum = Convert.ToInt32((AppUtil.AppHeight - 60)) / 215 + 1;
                 }
                 else
                 {
-                    num = Convert.ToInt32((AppUtil.AppWidth - 20)) / 215;
-                    heigyNum = Convert.ToInt32((AppUtil.AppHeight - 60)) / 320 + 1;
+                    columnNum = Convert.ToInt32((AppUtil.AppWidth - 20)) / 215;
+                    rowNum = Convert.ToInt32((AppUtil.AppHeight - 60)) / 320 + 1;
                 }
 
-                pageSize = (num * heigyNum).ToString();
+                pageSize = (columnNum * rowNum).ToString();
                 this.listPageSize = pageSize;
                 this.listVersion++;
-                this.pageNumberx = Convert.ToInt32(pageNumber);
+                this.currentPageNumber = Convert.ToInt32(pageNumber);
             }
             else
             {
@@ -600,7 +600,7 @@ namespace Drabenex.Course.WPF.CoursePageLibrary
 
             this.isLoading = true;
             string url = "http://" + AppUtil.AppRemoteServe + "/template/queryPage?pageNumber={0}&pageSize={1}&typeCode={2}&q={3}&isClient=true&isFlow=true";
-            url = string.Format(url, this.pageNumberx, pageSize, classType, Uri.EscapeDataString(searchText ?? string.Empty));
+            url = string.Format(url, this.currentPageNumber, pageSize, classType, Uri.EscapeDataString(searchText ?? string.Empty));
 
             if (!string.IsNullOrEmpty(picId))
             {
@@ -631,38 +631,38 @@ namespace Drabenex.Course.WPF.CoursePageLibrary
 
                 if (e.Error == null)
                 {
-                    JObject json1 = null;
+                    JObject json = null;
                     try
                     {
                         using (StreamReader sr = new StreamReader(e.Result))
                         {
-                            json1 = JsonConvert.DeserializeObject(sr.ReadToEnd()) as JObject;
+                            json = JsonConvert.DeserializeObject(sr.ReadToEnd()) as JObject;
                         }
 
-                        if (json1["status"].ToString() == "200")
+                        if (json["status"].ToString() == "200")
                         {
                             this.psbar.Visibility = Visibility.Collapsed;
-                            this.tbSearchCount.Text = json1["data"]["result"]["totalElements"].ToString();
+                            this.tbSearchCount.Text = json["data"]["result"]["totalElements"].ToString();
 
                             //分页
-                            this.pageControl.SetPageButtonState(Convert.ToInt32(json1["data"]["result"]["number"].ToString()), Convert.ToInt32(json1["data"]["result"]["totalPages"].ToString()));
+                            this.pageControl.SetPageButtonState(Convert.ToInt32(json["data"]["result"]["number"].ToString()), Convert.ToInt32(json["data"]["result"]["totalPages"].ToString()));
                             if (this.tbSearchCount.Text != "0")
                             {
                                 this.tipImage.Visibility = Visibility.Collapsed;
-                                var root1 = json1["data"]["result"]["content"].ToList();
-                                foreach (var obj in root1)
+                                var content = json["data"]["result"]["content"].ToList();
+                                foreach (var obj in content)
                                 {
                                     MeterialCourseInfo info = this.ConvertToMaterialInfo(obj);
-                                    MeteriaCourseItem para = new MeteriaCourseItem();
+                                    MeteriaCourseItem courseItem = new MeteriaCourseItem();
 
-                                    para.MouseEnter += new MouseEventHandler(this.MeteriaCourseItem_MouseEnter);
-                                    para.MouseLeave += new MouseEventHandler(this.MeteriaCourseItem_MouseLeave);
-                                    para.MouseLeftButtonDown += new MouseButtonEventHandler(this.MeteriaCourseItem_MouseLeftButtonDown);
+                                    courseItem.MouseEnter += new MouseEventHandler(this.MeteriaCourseItem_MouseEnter);
+                                    courseItem.MouseLeave += new MouseEventHandler(this.MeteriaCourseItem_MouseLeave);
+                                    courseItem.MouseLeftButtonDown += new MouseButtonEventHandler(this.MeteriaCourseItem_MouseLeftButtonDown);
 
-                                    para.MaterialInfo = info;
-                                    para.SetUrl(info.SuoluetuUrl);
-                                    this.wpList.Children.Add(para);
-                                    this.MeteriaCourseItemList.Add(para);
+                                    courseItem.MaterialInfo = info;
+                                    courseItem.SetUrl(info.SuoluetuUrl);
+                                    this.wpList.Children.Add(courseItem);
+                                    this.MeteriaCourseItemList.Add(courseItem);
                                 }
 
                                 // 新列表选中第一项，滚动追加保留用户的选择
@@ -688,7 +688,7 @@ namespace Drabenex.Course.WPF.CoursePageLibrary
             };
 
             client.OpenReadAsync(new Uri(url));
-            this.pageNumberx = this.pageNumberx + 1;
+            this.currentPageNumber = this.currentPageNumber + 1;
         }
 
         /// <summary>
@@ -745,43 +745,43 @@ namespace Drabenex.Course.WPF.CoursePageLibrary
         /// <returns>素材信息实体类</returns>
         private MeterialCourseInfo ConvertToMaterialInfo(JToken obj)
         {
-            JObject DObj = JsonConvert.DeserializeObject(obj.ToString()) as JObject;
+            JObject json = JsonConvert.DeserializeObject(obj.ToString()) as JObject;
 
             MeterialCourseInfo info = new MeterialCourseInfo();
-            info.Id = DObj["id"].ToString();
-            info.Name = DObj["name"].ToString();
-            info.Jiage = DObj["price"].ToString();
+            info.Id = json["id"].ToString();
+            info.Name = json["name"].ToString();
+            info.Jiage = json["price"].ToString();
 
             // 类型
-            info.LeibieId = DObj["typeCode"].ToString();
-            info.Leibie = DObj["typeName"].ToString();
-            info.SearchWords = DObj["searchWords"].ToString();
-            info.Biaoqian = DObj["tip"].ToString();
+            info.LeibieId = json["typeCode"].ToString();
+            info.Leibie = json["typeName"].ToString();
+            info.SearchWords = json["searchWords"].ToString();
+            info.Biaoqian = json["tip"].ToString();
 
-            if (DObj["smallUrl"].ToString() == string.Empty)
+            if (json["smallUrl"].ToString() == string.Empty)
             {
-                DObj["smallUrl"] = "http://" + AppUtil.PicUrl + "/works/14199/90798/sampleuser/Course20150423093338/03645644-4b45-4711-8630-48d5670dbe5c.jpg";
+                json["smallUrl"] = "http://" + AppUtil.PicUrl + "/works/14199/90798/sampleuser/Course20150423093338/03645644-4b45-4711-8630-48d5670dbe5c.jpg";
             }
 
-            if (DObj["linkUrl"].ToString() == string.Empty)
+            if (json["linkUrl"].ToString() == string.Empty)
             {
-                DObj["linkUrl"] = "http://" + AppUtil.WwwUrl + "/course/detail/5538ab680cf24331ca4e8743.html";
+                json["linkUrl"] = "http://" + AppUtil.WwwUrl + "/course/detail/5538ab680cf24331ca4e8743.html";
             }
 
-            if (DObj["url"].ToString() == string.Empty)
+            if (json["url"].ToString() == string.Empty)
             {
-                DObj["url"] = "http://" + AppUtil.PicUrl + "/works/14255/33757/00000000000/Course20150421090948/1d64a61e-4afe-4776-b0c2-6b2426f027ad.png";
+                json["url"] = "http://" + AppUtil.PicUrl + "/works/14255/33757/00000000000/Course20150421090948/1d64a61e-4afe-4776-b0c2-6b2426f027ad.png";
             }
 
             //缩略图预览 实体图
-            info.SuoluetuUrl = DObj["smallUrl"].ToString();
-            info.PrewUrl = DObj["linkUrl"].ToString();
-            info.EntityUrl = DObj["url"].ToString();
+            info.SuoluetuUrl = json["smallUrl"].ToString();
+            info.PrewUrl = json["linkUrl"].ToString();
+            info.EntityUrl = json["url"].ToString();
 
             //微课模型素材缩略图URL
-            info.TmplShutUrl = DObj["linkShortUrl"].ToString();
+            info.TmplShutUrl = json["linkShortUrl"].ToString();
 
-            info.JsonEntity = DObj;
+            info.JsonEntity = json;
 
             //预览图片类型
             info.PrewFileType = info.PrewUrl.Substring(info.PrewUrl.LastIndexOf("."));
@@ -791,22 +791,22 @@ namespace Drabenex.Course.WPF.CoursePageLibrary
 
             //实体图片类型
             info.EntityFileType = info.EntityUrl.Substring(info.EntityUrl.LastIndexOf("."));
-            info.SucaibaoId = DObj["pacId"].ToString();
-            info.SucaibaoName = DObj["pacName"].ToString();
+            info.SucaibaoId = json["pacId"].ToString();
+            info.SucaibaoName = json["pacName"].ToString();
 
-            info.Gongyingshang = DObj["orgName"].ToString();
-            info.Width = Convert.ToInt32(DObj["width"].ToString());
-            info.Height = Convert.ToInt32(DObj["height"].ToString());
+            info.Gongyingshang = json["orgName"].ToString();
+            info.Width = Convert.ToInt32(json["width"].ToString());
+            info.Height = Convert.ToInt32(json["height"].ToString());
 
-            info.pages = DObj["pages"].ToString();
-            info.usedNum = DObj["usedNum"].ToString();
-            info.readNum = DObj["readNum"].ToString();
-            info.desc = DObj["desc"].ToString();
+            info.pages = json["pages"].ToString();
+            info.usedNum = json["usedNum"].ToString();
+            info.readNum = json["readNum"].ToString();
+            info.desc = json["desc"].ToString();
 
             // 日期转换
-            if (!string.IsNullOrEmpty(DObj["postDate"].ToString()))
+            if (!string.IsNullOrEmpty(json["postDate"].ToString()))
             {
-                info.Fabushijian = DateTime.Parse(DObj["postDate"].ToString());
+                info.Fabushijian = DateTime.Parse(json["postDate"].ToString());
             }
 
             return info;
@@ -815,9 +815,9 @@ namespace Drabenex.Course.WPF.CoursePageLibrary
         /// <summary>
         ///     DownloadImageAsync
         /// </summary>
-        /// <param name="meterialImageItem">meterialImageItem</param>
+        /// <param name="courseItem">courseItem</param>
         /// <param name="reh">reh</param>
-        public void DownloadImageAsync(MeteriaCourseItem meterialImageItem, RoutedEventHandler reh)
+        public void DownloadImageAsync(MeteriaCourseItem courseItem, RoutedEventHandler reh)
         {
             if (this.isdownloading)
             {
@@ -832,9 +832,9 @@ namespace Drabenex.Course.WPF.CoursePageLibrary
             MeteriaCourseItem DownloadMeteriaCourseItem = null;
 
             // 判断是否存在指定下载素材
-            if (meterialImageItem != null)
+            if (courseItem != null)
             {
-                DownloadMeteriaCourseItem = meterialImageItem;
+                DownloadMeteriaCourseItem = courseItem;
             }
             else
             {
@@ -867,8 +867,8 @@ namespace Drabenex.Course.WPF.CoursePageLibrary
                 bool smallSaved = false;
                 try
                 {
-                    WebClient myWebClient11 = AppUtil.CreateWebClient();
-                    myWebClient11.DownloadFile(DownloadMeteriaCourseItem.MaterialInfo.SuoluetuUrl, localSmallPath);
+                    WebClient smallClient = AppUtil.CreateWebClient();
+                    smallClient.DownloadFile(DownloadMeteriaCourseItem.MaterialInfo.SuoluetuUrl, localSmallPath);
                     smallSaved = true;
                 }
                 catch (System.Exception)
@@ -877,8 +877,8 @@ namespace Drabenex.Course.WPF.CoursePageLibrary
 
                 try
                 {
-                    WebClient wc11 = AppUtil.CreateWebClient();
-                    string res = wc11.DownloadString("http://" + AppUtil.AppRemoteServe + "/template/addUsedNum?ids=" + DownloadMeteriaCourseItem.MaterialInfo.Id);
+                    WebClient usedClient = AppUtil.CreateWebClient();
+                    string res = usedClient.DownloadString("http://" + AppUtil.AppRemoteServe + "/template/addUsedNum?ids=" + DownloadMeteriaCourseItem.MaterialInfo.Id);
                     JObject reobj = JsonConvert.DeserializeObject(res) as JObject;
                     if (reobj["status"].ToString() != "200")
                     {
@@ -899,13 +899,13 @@ namespace Drabenex.Course.WPF.CoursePageLibrary
                 popup.HorizontalOffset = Application.Current.MainWindow.Left;
                 popup.VerticalOffset = Application.Current.MainWindow.Top;
                 popup.AllowsTransparency = true;
-                BusyIndicator BusyIndicator2 = new BusyIndicator();
-                popup.Child = BusyIndicator2;
+                BusyIndicator busyIndicator = new BusyIndicator();
+                popup.Child = busyIndicator;
 
                 WebClient wc = AppUtil.CreateWebClient();
                 wc.DownloadProgressChanged += (sender, args) =>
                 {
-                    BusyIndicator2.SetProgressPercentage(args.ProgressPercentage);
+                    busyIndicator.SetProgressPercentage(args.ProgressPercentage);
                 };
 
                 wc.DownloadFileCompleted += (sender, args) =>
@@ -960,8 +960,8 @@ namespace Drabenex.Course.WPF.CoursePageLibrary
                 };
 
                 wc.DownloadFileAsync(new Uri(DownloadMeteriaCourseItem.MaterialInfo.EntityUrl), localEntityPath);
-                BusyIndicator2.SetProgressTitle("正在下载：" + DownloadMeteriaCourseItem.MaterialInfo.Name);
-                BusyIndicator2.SetProgressPercentage(0);
+                busyIndicator.SetProgressTitle("正在下载：" + DownloadMeteriaCourseItem.MaterialInfo.Name);
+                busyIndicator.SetProgressPercentage(0);
                 popup.IsOpen = true;
             }
             else
@@ -973,11 +973,11 @@ namespace Drabenex.Course.WPF.CoursePageLibrary
         /// <summary>
         ///     插入
         /// </summary>
-        /// <param name="meterialImageItem">MeteriaCourseItem</param>
-        public void InsertImage(MeteriaCourseItem meterialImageItem)
+        /// <param name="courseItem">MeteriaCourseItem</param>
+        public void InsertImage(MeteriaCourseItem courseItem)
         {
             // 下载到本地
-            this.DownloadImageAsync(meterialImageItem, delegate(object e, RoutedEventArgs reg)
+            this.DownloadImageAsync(courseItem, delegate(object e, RoutedEventArgs reg)
             {
                 JObject json = e as JObject;
                 if (json != null)
@@ -989,16 +989,16 @@ namespace Drabenex.Course.WPF.CoursePageLibrary
                     }
 
                     // 生成临时文件
-                    string tmepPathName = AppUtil.AppoobCourseTempPath + Guid.NewGuid().ToString();
+                    string tempPathName = AppUtil.AppoobCourseTempPath + Guid.NewGuid().ToString();
 
-                    using (StreamWriter sw = File.CreateText(tmepPathName))
+                    using (StreamWriter sw = File.CreateText(tempPathName))
                     {
                         sw.Write(json.ToString());
                     }
 
                     // 程序关闭
                     Application.Current.MainWindow.Hide();
-                    this.HideMe(tmepPathName);
+                    this.HideMe(tempPathName);
                 }
             });
         }
@@ -1010,7 +1010,7 @@ namespace Drabenex.Course.WPF.CoursePageLibrary
         private void HideMe(string temppath)
         {
             DispatcherTimer dispatcherTimer = new DispatcherTimer();
-            dispatcherTimer.Tick += delegate(object xx, EventArgs xxx)
+            dispatcherTimer.Tick += delegate(object s, EventArgs args)
             {
                 if (!File.Exists(temppath))
                 {
