@@ -33,8 +33,7 @@ namespace Drabenex.Course.WPF.CourseTestLets
             		strArg=strArg+arg+" ";
             	}
             	strArg=strArg.TrimEnd();
-            	string temp =strArg;
-				string[] paraArr=temp.Split(new char[]{'\x7c'});
+				string[] paraArr=strArg.Split(new char[]{'\x7c'});
                 // At least three parts are required; fewer make these indexes throw.
                 AppUtil.ApImageChooseType=paraArr[0];
                 AppUtil.PageWidth=paraArr[1];

@@ -36,9 +36,9 @@ namespace Drabenex.Course.WPF.CourseTestLets
         /// </summary>
         public static void InitSkin()
         {
-            string aaaa = System.AppDomain.CurrentDomain.BaseDirectory;
-            DirectoryInfo theFolder = new DirectoryInfo(aaaa);
-            string ini = theFolder.Parent.Parent.FullName + "\\skin\\default.ini"; ;
+            string baseDirectory = System.AppDomain.CurrentDomain.BaseDirectory;
+            DirectoryInfo theFolder = new DirectoryInfo(baseDirectory);
+            string ini = theFolder.Parent.Parent.FullName + "\\skin\\default.ini";
 
             IniReader iniButton = new IniReader(ini);
             string ButtonDefaultColor1 = iniButton.IniReadValue("Button", "DefaultColor1");
@@ -85,9 +85,9 @@ namespace Drabenex.Course.WPF.CourseTestLets
             AppRemoteServe = api + configini.IniReadValue("RemoteServe", "PublicSite");
 
             /**********Proxy*********************/
-            string address2 = AppUtil.ConfigFileAddress + "\\temp.ini";
+            string tempIniAddress = AppUtil.ConfigFileAddress + "\\temp.ini";
 
-            IniReader iniProxy = new IniReader(address2);
+            IniReader iniProxy = new IniReader(tempIniAddress);
             ProxyHost = iniProxy.IniReadValue("Proxy", "ProxyHost");
             ProxyUserName = iniProxy.IniReadValue("Proxy", "ProxyUserName");
             ProxyPassword = iniProxy.IniReadValue("Proxy", "ProxyPassword");
@@ -191,8 +191,7 @@ namespace Drabenex.Course.WPF.CourseTestLets
         {
             get
             {
-                string address1 = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\Ke\\";
-                return address1;
+                return Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\Ke\\";
             }
         }
 
@@ -211,14 +210,14 @@ namespace Drabenex.Course.WPF.CourseTestLets
         {
             if (AppGuidDic.Count > 0)
             {
-                string aa = AppoobImagePath + "GuidDic.info";
+                string fileName = AppoobImagePath + "GuidDic.info";
                 if (!Directory.Exists(AppoobImagePath))
                 {
                     Directory.CreateDirectory(AppoobImagePath);
                 }
-                if (File.Exists(aa))
+                if (File.Exists(fileName))
                 {
-                    File.Delete(aa);
+                    File.Delete(fileName);
                 }
                 string[] strInfoArr = new string[AppGuidDic.Count];
                 List<string> strGuiList = AppGuidDic.Keys.ToList();
@@ -227,7 +226,7 @@ namespace Drabenex.Course.WPF.CourseTestLets
                     strInfoArr[i] = strGuiList[i] + "|" + AppGuidDic[strGuiList[i]];
                 }
 
-                File.WriteAllLines(aa, strInfoArr);
+                File.WriteAllLines(fileName, strInfoArr);
             }
 
         }
@@ -238,10 +237,10 @@ namespace Drabenex.Course.WPF.CourseTestLets
         /// </summary>
         public static void LoadGuidDic()
         {
-            string aa = AppoobImagePath + "GuidDic.info";
-            if (!File.Exists(aa))
+            string fileName = AppoobImagePath + "GuidDic.info";
+            if (!File.Exists(fileName))
                 return;
-            string[] lines = File.ReadAllLines(aa);
+            string[] lines = File.ReadAllLines(fileName);
             foreach (string line in lines)
             {
                 string[] item = line.Split('|');

@@ -11,12 +11,12 @@ namespace Drabenex.Course.WPF.CourseTestLets
         /// </summary>
         public IISDataItem(string iisStr)
         {
-            string[] strarr = iisStr.Split('|');
-            VirtualName = strarr[0];
-            RealName = strarr[1];
-            SnapshotGuid = strarr[2];
-            Guid = strarr[3];
-            if (strarr[4].ToLower() == ".gif")
+            string[] fields = iisStr.Split('|');
+            VirtualName = fields[0];
+            RealName = fields[1];
+            SnapshotGuid = fields[2];
+            Guid = fields[3];
+            if (fields[4].ToLower() == ".gif")
             {
                 Type = "2";
             }

@@ -302,16 +302,16 @@ namespace Drabenex.Course.WPF.CourseTestLets
         }
         public void SetWpWidth()
         {
-            int i = 0;
+            int columnNum = 0;
             if (AppUtil.IsHorizontal)
             {
-                i = Convert.ToInt32(AppUtil.AppWidth - 20) / (296 + 24);
-                this.wpList.Width = i * (296 + 24);
+                columnNum = Convert.ToInt32(AppUtil.AppWidth - 20) / (296 + 24);
+                this.wpList.Width = columnNum * (296 + 24);
             }
             else
             {
-                i = Convert.ToInt32(AppUtil.AppWidth - 20) / (200 + 15);
-                this.wpList.Width = i * (200 + 15);
+                columnNum = Convert.ToInt32(AppUtil.AppWidth - 20) / (200 + 15);
+                this.wpList.Width = columnNum * (200 + 15);
             }
         }
         #endregion
@@ -341,18 +341,18 @@ namespace Drabenex.Course.WPF.CourseTestLets
             string pageSize = "16";
             if (!isScroll)
             {
-                int i = 0, j = 0;
+                int columnNum = 0, rowNum = 0;
                 if (AppUtil.IsHorizontal)
                 {
-                    i = Convert.ToInt32(AppUtil.AppWidth - 20) / (296 + 24);
-                    j = Convert.ToInt32(AppUtil.AppHeight - 60) / (200 + 15) + 1;
+                    columnNum = Convert.ToInt32(AppUtil.AppWidth - 20) / (296 + 24);
+                    rowNum = Convert.ToInt32(AppUtil.AppHeight - 60) / (200 + 15) + 1;
                 }
                 else
                 {
-                    i = Convert.ToInt32(AppUtil.AppWidth - 20) / (200 + 15);
-                    j = Convert.ToInt32(AppUtil.AppHeight - 60) / (298 + 22) + 1;
+                    columnNum = Convert.ToInt32(AppUtil.AppWidth - 20) / (200 + 15);
+                    rowNum = Convert.ToInt32(AppUtil.AppHeight - 60) / (298 + 22) + 1;
                 }
-                pageSize = (i * j).ToString();
+                pageSize = (columnNum * rowNum).ToString();
                 listPageSize = pageSize;
                 listVersion++;
             }
@@ -371,34 +371,33 @@ namespace Drabenex.Course.WPF.CourseTestLets
             }
             var wc = AppUtil.CreateWebClient();
             int version = listVersion;
-            wc.OpenReadCompleted += (_, __) =>
+            wc.OpenReadCompleted += (s, args) =>
             {
                 // 已被新列表取代的请求不再加入
                 if (version != listVersion)
                 {
                     return;
                 }
-                string errorMsg = string.Empty;
-                if (__.Error == null)
+                if (args.Error == null)
                 {
-                    JObject xDoc = null;
+                    JObject json = null;
                     try
                     {
-                        using (StreamReader sr = new StreamReader(__.Result))
+                        using (StreamReader sr = new StreamReader(args.Result))
                         {
-                            var astr = sr.ReadToEnd();
-                            xDoc = (JObject)JsonConvert.DeserializeObject(astr);
+                            var content = sr.ReadToEnd();
+                            json = (JObject)JsonConvert.DeserializeObject(content);
                         }
-                        if (xDoc["status"].ToString() == "200")
+                        if (json["status"].ToString() == "200")
                         {
                             psbar.Visibility = Visibility.Collapsed;
 
-                            var count = xDoc["data"]["result"]["totalElements"].ToString();
+                            var count = json["data"]["result"]["totalElements"].ToString();
                             if (count != "0")
                             {
-                                foreach (var atoken in (xDoc["data"]["result"]["content"]).ToList())
+                                foreach (var token in (json["data"]["result"]["content"]).ToList())
                                 {
-                                    var mi = ConvertToMaterialInfo(atoken);
+                                    var mi = ConvertToMaterialInfo(token);
                                     MeterialImageItem meterialImageItem = new MeterialImageItem();
                                     meterialImageItem.MouseEnter += new MouseEventHandler(meterialImageItem_MouseEnter);
                                     meterialImageItem.MouseLeave += new MouseEventHandler(meterialImageItem_MouseLeave);
@@ -668,7 +667,7 @@ namespace Drabenex.Course.WPF.CourseTestLets
         private void HideMe(string temppath)
         {
             DispatcherTimer resetTimer = new DispatcherTimer();
-            resetTimer.Tick += delegate(object xx, EventArgs xxx)
+            resetTimer.Tick += delegate(object s, EventArgs args)
             {
                 if (!File.Exists(temppath))
                 {

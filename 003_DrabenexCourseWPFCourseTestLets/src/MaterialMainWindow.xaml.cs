@@ -58,7 +58,7 @@ namespace Drabenex.Course.WPF.CourseTestLets
         void HideMe(string temppath)
         {
             DispatcherTimer timer = new DispatcherTimer();
-            timer.Tick += (object xx, EventArgs xxx) =>
+            timer.Tick += (object s, EventArgs args) =>
             {
                 if (!File.Exists(temppath))
                 {
@@ -201,13 +201,13 @@ namespace Drabenex.Course.WPF.CourseTestLets
             {
                 try
                 {
-                    double width = (SystemParameters.PrimaryScreenWidth - 958) / 2;
-                    double height = (SystemParameters.PrimaryScreenHeight - 727) / 2;
+                    double left = (SystemParameters.PrimaryScreenWidth - 958) / 2;
+                    double top = (SystemParameters.PrimaryScreenHeight - 727) / 2;
                     Application.Current.MainWindow.WindowState = WindowState.Normal;
                     Application.Current.MainWindow.Width = 958;
                     Application.Current.MainWindow.Height = 727;
-                    Application.Current.MainWindow.Left = width;
-                    Application.Current.MainWindow.Top = height;
+                    Application.Current.MainWindow.Left = left;
+                    Application.Current.MainWindow.Top = top;
                 }
                 catch (Exception ex)
                 {
@@ -235,7 +235,7 @@ namespace Drabenex.Course.WPF.CourseTestLets
             System.Diagnostics.Process.GetCurrentProcess().Kill();
         }
 
-        private void OnMouseButtonDoubleClickTitleGird(object o, MouseButtonEventArgs e)
+        private void OnMouseButtonDoubleClickTitleGrid(object o, MouseButtonEventArgs e)
         {
             Max_MouseLeftButtonDown(null, null);
         }
