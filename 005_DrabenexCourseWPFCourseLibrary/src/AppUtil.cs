@@ -197,9 +197,9 @@ namespace Drabenex.Course.WPF.CourseLibrary
             string saltValue = "saltValue";
             string pwdValue = "pwdValue";
             var cypherTextBytes = Convert.FromBase64String(input);
-            var saltVlaueBytes = Encoding.UTF8.GetBytes(saltValue);
+            var saltValueBytes = Encoding.UTF8.GetBytes(saltValue);
             var aes = new AesManaged();
-            var password = new Rfc2898DeriveBytes(pwdValue, saltVlaueBytes);
+            var password = new Rfc2898DeriveBytes(pwdValue, saltValueBytes);
 
             // These are the largest legal sizes for AesManaged: a 128-bit block and a 256-bit key,
             // so 32 key bytes and 16 IV bytes.
@@ -207,8 +207,8 @@ namespace Drabenex.Course.WPF.CourseLibrary
             aes.KeySize = aes.LegalKeySizes[0].MaxSize;
             // The key and the IV come in turn from one derived byte stream. Taking the IV first
             // would produce different values, and decryption would fail.
-            aes.Key = password.GetBytes((int)aes.KeySize / 8);
-            aes.IV = password.GetBytes((int)aes.BlockSize / 8);
+            aes.Key = password.GetBytes(aes.KeySize / 8);
+            aes.IV = password.GetBytes(aes.BlockSize / 8);
 
             var transform = aes.CreateDecryptor();
             var stream = new MemoryStream();

@@ -10,11 +10,11 @@ namespace Drabenex.Course.WPF.CourseLibrary
         /// </summary>
         public IISDataItem(string iisStr)
         {
-            string[] arrStr = iisStr.Split('|');
-            this.VirtualName=arrStr[0];
-            this.RealName = arrStr[1];
-            this.SnapshotGuid=arrStr[2];
-            this.Guid=arrStr[3];
+            string[] fields = iisStr.Split('|');
+            this.VirtualName=fields[0];
+            this.RealName = fields[1];
+            this.SnapshotGuid=fields[2];
+            this.Guid=fields[3];
         }
 
         /// <summary>

@@ -54,10 +54,10 @@ namespace Drabenex.Course.WPF.CourseLibrary
 
         private void tbChooseLocalImage_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
-            Microsoft.Win32.OpenFileDialog pdfFileDialog = new Microsoft.Win32.OpenFileDialog();
-            pdfFileDialog.Multiselect = false;
-            pdfFileDialog.Filter = "模板(*.ostp)|*.ostp";
-            if (pdfFileDialog.ShowDialog() == true)
+            Microsoft.Win32.OpenFileDialog fileDialog = new Microsoft.Win32.OpenFileDialog();
+            fileDialog.Multiselect = false;
+            fileDialog.Filter = "模板(*.ostp)|*.ostp";
+            if (fileDialog.ShowDialog() == true)
             {
 
                 // The file name is a new GUID each time, so repeated picks never overwrite one
@@ -70,7 +70,7 @@ namespace Drabenex.Course.WPF.CourseLibrary
                 string path = AppUtil.AppoobCourseTempPath + Guid.NewGuid().ToString();
                 using (StreamWriter sw = System.IO.File.CreateText(path))
                 {
-                    sw.Write("LocalCourse|" + pdfFileDialog.FileName);
+                    sw.Write("LocalCourse|" + fileDialog.FileName);
                 }
                 // The window is hidden, not closed, while the hand-off file waits to be picked up.
                 System.Windows.Application.Current.MainWindow.Hide();
@@ -85,7 +85,7 @@ namespace Drabenex.Course.WPF.CourseLibrary
         private void HideMe(string temppath)
         {
             var watchTimer = new System.Windows.Threading.DispatcherTimer();
-            watchTimer.Tick += new EventHandler(delegate(object xx, EventArgs xxx)
+            watchTimer.Tick += new EventHandler(delegate(object s, EventArgs args)
             {
                 if (!File.Exists(temppath))
                 {
@@ -215,13 +215,12 @@ namespace Drabenex.Course.WPF.CourseLibrary
         public void InitImageTypeList()
         {
             // The host comes from InitSkin, so that method must run before this one.
-            string StrUrl = "http://" + AppUtil.AppRemoteServe + "/typeAndOrg/infoList?type=typeMate";
+            string url = "http://" + AppUtil.AppRemoteServe + "/typeAndOrg/infoList?type=typeMate";
             System.Net.WebClient wcDownload = AppUtil.CreateWebClient();
             // WebClient raises the completion event on the thread that started the request. Here
             // that is the UI thread, so the panel can be changed directly.
             wcDownload.OpenReadCompleted += new System.Net.OpenReadCompletedEventHandler((s, e) =>
             {
-                string resultMsg = string.Empty;
                 if (e.Error == null)
                 {
                     JObject json = null;
@@ -239,8 +238,8 @@ namespace Drabenex.Course.WPF.CourseLibrary
                             AppUtil.MeterialCourseTypeInfoList.Clear();
                             foreach (var item in json["data"]["result"].ToList())
                             {
-                                MeterialTypeItem item2 = null;
-                                MeterialImageTypeInfo mtListInfo = null;
+                                MeterialTypeItem typeItem = null;
+                                MeterialImageTypeInfo typeInfo = null;
                                 switch (item["module"].ToString())
                                 {
                                     // Only module "3" (pictures) gets a navigation item. Modules 1
@@ -250,15 +249,15 @@ namespace Drabenex.Course.WPF.CourseLibrary
                                     case "2":   //专题库
                                         break;
                                     case "3":   //图片
-                                        item2 = new MeterialTypeItem();
-                                        item2.MouseEnter += new MouseEventHandler(meterialTypeItem_MouseEnter);
-                                        item2.MouseLeave += new MouseEventHandler(meterialTypeItem_MouseLeave);
-                                        item2.MouseLeftButtonDown += new MouseButtonEventHandler(meterialTypeItem_MouseLeftButtonDown);
-                                        mtListInfo = this.ConvertToMeterialCourseTypeInfo(item);
-                                        item2.MeterialImageTypeInfo = mtListInfo;
-                                        item2.InitValue();
-                                        this.spMoban.Children.Add(item2);
-                                        AppUtil.MeterialCourseTypeInfoList.Add(mtListInfo);
+                                        typeItem = new MeterialTypeItem();
+                                        typeItem.MouseEnter += new MouseEventHandler(meterialTypeItem_MouseEnter);
+                                        typeItem.MouseLeave += new MouseEventHandler(meterialTypeItem_MouseLeave);
+                                        typeItem.MouseLeftButtonDown += new MouseButtonEventHandler(meterialTypeItem_MouseLeftButtonDown);
+                                        typeInfo = this.ConvertToMeterialCourseTypeInfo(item);
+                                        typeItem.MeterialImageTypeInfo = typeInfo;
+                                        typeItem.InitValue();
+                                        this.spMoban.Children.Add(typeItem);
+                                        AppUtil.MeterialCourseTypeInfoList.Add(typeInfo);
                                         break;
                                     default:
                                         break;
@@ -281,7 +280,7 @@ namespace Drabenex.Course.WPF.CourseLibrary
                     System.Windows.MessageBox.Show("连接服务器失败，请稍后再试", "系统提示");
                 }
             });
-            wcDownload.OpenReadAsync(new Uri(StrUrl));
+            wcDownload.OpenReadAsync(new Uri(url));
         }
 
         /// <summary>
@@ -345,7 +344,7 @@ namespace Drabenex.Course.WPF.CourseLibrary
         {
             System.Diagnostics.Process.GetCurrentProcess().Kill();
         }
-        private void OnMouseButtonDoubleClickTitleGird(object o, MouseButtonEventArgs e)
+        private void OnMouseButtonDoubleClickTitleGrid(object o, MouseButtonEventArgs e)
         {
             Max_MouseLeftButtonDown(null, null);
         }

@@ -158,9 +158,7 @@ namespace Drabenex.Course.WPF.CourseLibrary
             qrCodeEncoder.QRCodeVersion = 5;
             qrCodeEncoder.QRCodeErrorCorrect = QRCodeEncoder.ERROR_CORRECTION.H;
             qrCodeEncoder.QRCodeBackgroundColor = System.Drawing.Color.Transparent;
-            System.Drawing.Bitmap image = null;
-
-            image = qrCodeEncoder.Encode(MeteriaCourseItem.MaterialInfo.TmplShutUrl);  // 转换 
+            System.Drawing.Bitmap image = qrCodeEncoder.Encode(MeteriaCourseItem.MaterialInfo.TmplShutUrl);  // 转换 
 
             // The 120×120 copy drawn into pic is not what is displayed; the source comes from the
             // full-size image, and the Image element scales it to 120.
